@@ -1,0 +1,7 @@
+namespace Teldalia.TrafficLane.Checker.Model
+{
+    public class CheckResultItemRequest : IReturn<CheckResultItem>
+    {
+        public int Id { get; set; }
+    }
+}

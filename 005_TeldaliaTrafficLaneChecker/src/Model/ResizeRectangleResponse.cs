@@ -1,0 +1,5 @@
+namespace Teldalia.TrafficLane.Checker.Model {
+    public class ResizeRectangleResponse {
+        public TrafficLaneImage ResizedImage { get; set; }
+    }
+}
