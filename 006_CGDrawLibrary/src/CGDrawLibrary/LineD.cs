@@ -290,7 +290,7 @@ namespace CGDrawLibrary
         /// <param name="p1">p1</param>
         /// <param name="p2">p2</param>
         /// <param name="width">線の幅</param>
-        public void SetLine(PointD p1, PointD p2, double width)
+        public void SetLine(PointD p1, PointD p2, double width = 1)
         {
             try
             {
