@@ -72,8 +72,9 @@ namespace Teldalia.TrafficLane.Checker.Context
         {
             var requestType = request.GetType();
             // Once a request type is cached, later calls go through InvokeMember on the cached
-            // service using the caller's method name.
-            if (RequestServiceCache.TryGetValue(requestType, out service))
+            // service using the caller's method name. A generic request is matched again below,
+            // since InvokeMember can't close a generic method over the request's type arguments.
+            if (!requestType.IsGenericType && RequestServiceCache.TryGetValue(requestType, out service))
             {
                 return base.HandleRequest(request, invokeAttribute, service, methodName);
             }

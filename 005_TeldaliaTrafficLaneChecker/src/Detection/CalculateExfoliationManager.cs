@@ -57,8 +57,6 @@ namespace Teldalia.TrafficLane.Checker.Detection
 
             request.SearchImage?.Unload();
 
-            matchedImage.Dispose();
-
             return new CalculateExfoliationResponse
             {
                 Rate = rate,

@@ -195,7 +195,7 @@ namespace Teldalia.TrafficLane.Checker.Detection
             var binaryMat = new Mat(256, 1, MatType.CV_8UC3);
             var lowerRange = new int[] { ch1Lower, ch2Lower, ch3Lower };
             var upperRange = new int[] { ch1Upper, ch2Upper, ch3Upper };
-            var indexer = new MatOfByte3(binaryMat).GetIndexer();
+            var indexer = binaryMat.GetGenericIndexer<Vec3b>();
             // Builds a 256-entry lookup table per channel. If lower exceeds upper, the range
             // wraps, for example lower 200 and upper 20 accepts 0–20 and 200–255.
             for (var i = 0; i < 256; i++)

@@ -38,9 +38,9 @@ namespace Teldalia.TrafficLane.Checker.Detection
             {
                 // The search is restricted to TargetRectangle, so match coordinates are relative
                 // to its origin.
-                using (var sourceImage = new Mat(searchImage.Source, request.TargetRectangle))
+                using (var targetImage = new Mat(searchImage.Source, request.TargetRectangle))
                 {
-                    rawImage = sourceImage.MatchTemplate(templateImage.Source, request.Method);
+                    rawImage = targetImage.MatchTemplate(templateImage.Source, request.Method);
                 }
             }
             else

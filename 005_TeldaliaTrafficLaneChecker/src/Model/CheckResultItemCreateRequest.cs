@@ -20,11 +20,7 @@ namespace Teldalia.TrafficLane.Checker.Model
         public LinePosition? Position { get; set; }
         public LineColor? Color { get; set; }
         public bool HasBeenChecked { get; set; }
-        /// <summary>
-        /// No entity property is named Rank_AI, so insert copying skips this value; the entity
-        /// holds Rank_AI_Sub.
-        /// </summary>
-        public int? Rank_AI { get; set; }
+        public int? Rank_AI_Sub { get; set; }
         public bool IsToDelete { get; set; }
     }
 }

@@ -13,10 +13,7 @@ namespace Teldalia.TrafficLane.Checker.Model
         public TrafficLaneImage ResultImage { get; set; }
         public Rect? MatchedRectangle { get; set; }
         public double? Rate { get; set; }
-        /// <summary>
-        /// Named Rank_AI, matching the create request rather than CheckResultItem's Rank_AI_Sub.
-        /// </summary>
-        public int? Rank_AI { get; set; }
+        public int? Rank_AI_Sub { get; set; }
         public double? MinValue { get; set; }
         public double? MaxValue { get; set; }
         public TemplateMatchingCriterion TemplateMatchingCriterion { get; set; }

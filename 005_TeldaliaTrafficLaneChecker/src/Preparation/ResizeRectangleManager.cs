@@ -11,8 +11,8 @@ namespace Teldalia.TrafficLane.Checker.Preparation
     {
         public ResizeRectangleResponse Run(ResizeRectangleRequest request)
         {
-            // The clone is disposed when Run returns, yet the resize closure still reads it later.
-            using (var clonedMatchedPart = new Mat(request.OriginalImage.Source, request.MatchedRectangle).Clone())
+            // The clone is kept, not disposed, because the resize closure reads it later.
+            var clonedMatchedPart = new Mat(request.OriginalImage.Source, request.MatchedRectangle).Clone();
             {
                 return new ResizeRectangleResponse()
                 {
