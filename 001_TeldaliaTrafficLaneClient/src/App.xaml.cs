@@ -50,6 +50,10 @@ namespace Teldalia.TrafficLane.Client
         /// <param name="e"></param>
         private void ApplicationStartup(object sender, StartupEventArgs e)
         {
+            DispatcherUnhandledException += AppDispatcherUnhandledException;
+            TaskScheduler.UnobservedTaskException += TaskSchedulerUnobservedTaskException;
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomainUnhandledException;
+
             // シフトキー＋F1キーの押下をチェック
             ushort keyState0 = GetAsyncKeyState(Shift);
             // The high bit of each result, tested with KeyDownMask, is set only while that key is
@@ -69,6 +73,7 @@ namespace Teldalia.TrafficLane.Client
                         "ライセンス認証エラー", MessageBoxButton.OK, MessageBoxImage.Hand);
                     // Exit code 1 marks the failed licence check.
                     Application.Current.Shutdown(1);
+                    return;
                 }
             }
 

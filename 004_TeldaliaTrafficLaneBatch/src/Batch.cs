@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using System.IO;
 using System.Windows.Forms;
-using Teldalia.TrafficLane.Lib;
 
 namespace Teldalia.TrafficLane.Batch
 {

@@ -1,4 +1,3 @@
-using Teldalia.TrafficLane.Lib;
 using System;
 using System.Windows.Forms;
 

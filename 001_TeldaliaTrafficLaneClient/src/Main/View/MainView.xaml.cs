@@ -11,8 +11,6 @@ using System.Windows.Threading;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Teldalia.TrafficLane.Batch;
 using Teldalia.TrafficLane.Checker.Extension;
-using Teldalia.TrafficLane.Client.Main.Model.DTO;
-using Teldalia.TrafficLane.Client.Main.Model.Entity;
 using Teldalia.TrafficLane.Client.Main.Model.Enum;
 using Teldalia.TrafficLane.Client.Main.ViewModel;
 using DataFormats=System.Windows.DataFormats;
@@ -238,14 +236,14 @@ namespace Teldalia.TrafficLane.Client.Main.View
                     // as done.
                     if (Batch.Batch.IsCancelRun)
                     {
-                        item.Info.FolderStatus = NodeFolderStatuses.Cancel;
+                        item.Info.FolderStatus = NodeFolderStatuses.Canceled;
                         // 行の背景色をグレーにする
                         this.SetRowColor(item.Row, System.Drawing.Color.FromArgb(220, 220, 220));
                     }
                     else
                     {
                         // 処理フラグオン
-                        item.Info.FolderStatus = NodeFolderStatuses.Processing;
+                        item.Info.FolderStatus = NodeFolderStatuses.Started;
                         Batch.Batch.IsRunningUnit = true;
                         Batch.Batch.IsViewUpdate = true;
 
@@ -302,7 +300,7 @@ namespace Teldalia.TrafficLane.Client.Main.View
                         Batch.Batch.IsViewUpdate = true;
                         if (Batch.Batch.IsCancelRun)
                         {
-                            item.Info.FolderStatus = NodeFolderStatuses.Cancel;
+                            item.Info.FolderStatus = NodeFolderStatuses.Canceled;
                             // A cancel here neither counts the row as done nor records an end
                             // time.
                             Batch.Batch.RunningTargetComment = string.Format("{0}行目キャンセル/{1}行中", Batch.Batch.RunningTargetIndex + 1, Batch.Batch.RunningTargetCount);
@@ -316,7 +314,7 @@ namespace Teldalia.TrafficLane.Client.Main.View
                             // exception was thrown.
                             if (Directory.Exists(dstPath) && File.Exists(dstPath_Result))
                             {
-                                item.Info.FolderStatus = NodeFolderStatuses.Finish;
+                                item.Info.FolderStatus = NodeFolderStatuses.Success;
                                 Batch.Batch.RunningUnitValue = 0;
                                 // 完了数をインクリメント
                                 Batch.Batch.RunningTargetIndex++;

@@ -2,7 +2,6 @@ using Teldalia.TrafficLane.Checker.Detection;
 using Teldalia.TrafficLane.Checker.Extension;
 using Teldalia.TrafficLane.Checker.Model;
 using Teldalia.TrafficLane.Checker.Model.Enum;
-using Teldalia.TrafficLane.Client.Main.Event;
 using Teldalia.TrafficLane.Client.Platform.CanvasEditor;
 using Teldalia.TrafficLane.Client.Platform.CanvasEditor.Event;
 using Teldalia.TrafficLane.Client.Platform.Check;
@@ -424,6 +423,8 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
             this.ReachEndHideCommand = new ToggleCommand();
             // Toggling the callout refreshes HasReachedEnd, which depends on ToggleStatus.
             this.ReachEndHideCommand.Executed += (sender, e) => OnPropertyChanged(nameof(HasReachedEnd));
+            // The view is bound before this runs, so its bindings are told about the new commands.
+            OnPropertyChanged(string.Empty);
 
             // 選択された診断結果 ID からデータを取得します。
             if (this.Data is int id)
@@ -578,7 +579,7 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
                     case Teldalia.TrafficLane.Checker.Model.Enum.LineColor.White:
                         CanvasEditor.LabelBackColor = System.Windows.Media.Color.FromArgb(220, 255, 255, 255);
                         break;
-                    case Teldalia.TrafficLane.Checker.Model.Enum.LineColor.Yellow:
+                    case Teldalia.TrafficLane.Checker.Model.Enum.LineColor.Orange:
                         CanvasEditor.LabelBackColor = System.Windows.Media.Color.FromArgb(220, 255, 215, 0);
                         break;
                     default:
@@ -871,7 +872,7 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
         {
             try
             {
-                LineColorCheckManager.LineColorCheckMode = LineColorCheckModes.Normal;
+                LineColorCheckManager.LineColorCheckMode = LineColorCheckModes.ForModify;
 
                 // ファイルを検索。
                 var resultGroups = Entities
@@ -960,8 +961,8 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
                                 houghLiningResponse?.MatchedImage, houghLiningResponse?.MatchedBitmap, houghLiningResponse?.AntiNoiseBitmap, 
                                 houghLiningResponse?.Points, resultImage, orignalResultImage, initRect, 
                                 houghLiningResponse?.Lines, lineColor,
-                                skipColorCheck: true,
-                                scalar: result);
+                                disposesPointedImage: true,
+                                defaultContourColor: result);
                         }
 
                         // An edit that did not set a criterion takes the newly matched one, or the
@@ -973,7 +974,7 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
                         var exifResponse = CheckService.UpdateExif(resultImage, orignalResultImage, criterion.Metadata, position, resultImageFilePath);
 
                         // 保存
-                        resultImageFilePath = CheckService.SaveImage(exifResponse.Encoder, CheckResult.SourceFolder, orignalResultImage.FileName);
+                        resultImageFilePath = CheckService.SaveImage(exifResponse.Encoder, Path.GetDirectoryName(resultImage.FilePath), orignalResultImage.FileName);
 
                         if (orignalResultImage != null)
                         {
@@ -986,7 +987,7 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
                             }
                             catch (FileNotFoundException)
                             {
-                                CheckService.SaveImage(exifResponse.Encoder, CheckResult.SourceFolder, orignalResultImage.FileName);
+                                CheckService.SaveImage(exifResponse.Encoder, Path.GetDirectoryName(resultImage.FilePath), orignalResultImage.FileName);
 
                                 orignalResultImage.Unload(() => new Mat(resultImageFilePath));
                             }

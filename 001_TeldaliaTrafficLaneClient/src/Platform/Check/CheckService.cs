@@ -1,13 +1,11 @@
 using CGDrawLibrary;
 using Teldalia.TrafficLane.Checker.Context;
-using Teldalia.TrafficLane.Checker.Interface;
 using Teldalia.TrafficLane.Checker.Model;
 using Teldalia.TrafficLane.Checker.Model.Enum;
 using Teldalia.TrafficLane.Client.Platform.Converter.Enum;
 using Teldalia.TrafficLane.Client.Platform.Helper;
 using Teldalia.TrafficLane.Client.Properties;
 using Teldalia.TrafficLane.RateOfExfoliation;
-using Teldalia.Utility.General;
 using OpenCvSharp;
 using OpenCvSharp.Extensions;
 using System;
@@ -39,8 +37,8 @@ namespace Teldalia.TrafficLane.Client.Platform.Check
                     Rating = 3,
                     Comment = "Good"
                 },
-                Mode = ComparisonMode.GreaterThan,
-                MaximumFactory = () => Settings.Default.TemplateMatchingThreshold / 100D,
+                Mode = ComparisonMode.GtMaxOnly,
+                MaximumFactory = () => Properties.Settings.Default.TemplateMatchingThreshold / 100D,
                 Scalar = Scalar.SkyBlue
             }
         };
@@ -54,8 +52,8 @@ namespace Teldalia.TrafficLane.Client.Platform.Check
                 // GetCalculateExfoliationCriterion(result) indexes back into this array, so
                 // reordering the entries changes how results map. Comments and ratings must stay
                 // unique, because both lookups use SingleOrDefault, which throws on duplicates.
-                Mode = ComparisonMode.LessEqualThan,
-                MinimumFactory = () => Settings.Default.GoodThreshold / 100D,
+                Mode = ComparisonMode.LeMinOnly,
+                MinimumFactory = () => Properties.Settings.Default.GoodThreshold / 100D,
                 Metadata = new BitmapMetadata(JpegContainerFormat)
                 {
                     Rating = 3,
@@ -66,8 +64,8 @@ namespace Teldalia.TrafficLane.Client.Platform.Check
             },
             new CalculateExfoliationCriterion
             {
-                Mode = ComparisonMode.LessEqualThan,
-                MinimumFactory = () => Settings.Default.WarnThreshold / 100D,
+                Mode = ComparisonMode.LeMinOnly,
+                MinimumFactory = () => Properties.Settings.Default.WarnThreshold / 100D,
                 Metadata = new BitmapMetadata(JpegContainerFormat)
                 {
                     Rating = 2,
@@ -78,8 +76,8 @@ namespace Teldalia.TrafficLane.Client.Platform.Check
             },
             new CalculateExfoliationCriterion
             {
-                Mode = ComparisonMode.LargeEqualThan,
-                MaximumFactory = () => Settings.Default.WarnThreshold / 100D,
+                Mode = ComparisonMode.GeMaxOnly,
+                MaximumFactory = () => Properties.Settings.Default.WarnThreshold / 100D,
                 Metadata = new BitmapMetadata(JpegContainerFormat)
                 {
                     Rating = 1,
@@ -150,7 +148,7 @@ namespace Teldalia.TrafficLane.Client.Platform.Check
             }
             catch (Exception e)
             {
-                e.WriteErrorLog();
+                ExceptionHelper.WriteErrorLog(e);
                 // Every failure is logged and turned into null, so callers must check for null.
                 return null;
             }
@@ -190,7 +188,7 @@ namespace Teldalia.TrafficLane.Client.Platform.Check
                     var color1 = color switch
                     {
                         LineColor.White => IdentifyingColorModes.White,
-                        LineColor.Yellow => IdentifyingColorModes.Yellow,
+                        LineColor.Orange => IdentifyingColorModes.Yellow,
                         _ => IdentifyingColorModes.Blue,
                     };
 
@@ -226,7 +224,7 @@ namespace Teldalia.TrafficLane.Client.Platform.Check
             }
             catch (Exception e)
             {
-                e.WriteErrorLog();
+                ExceptionHelper.WriteErrorLog(e);
                 return null;
             }
         }
@@ -260,7 +258,7 @@ namespace Teldalia.TrafficLane.Client.Platform.Check
             }
             catch (Exception e)
             {
-                e.WriteErrorLog();
+                ExceptionHelper.WriteErrorLog(e);
                 return null;
             }
         }
@@ -298,7 +296,7 @@ namespace Teldalia.TrafficLane.Client.Platform.Check
             }
             catch (Exception e)
             {
-                e.WriteErrorLog();
+                ExceptionHelper.WriteErrorLog(e);
                 return null;
             }
         }

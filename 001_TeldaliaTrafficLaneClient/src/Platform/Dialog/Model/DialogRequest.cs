@@ -84,7 +84,7 @@ namespace Teldalia.TrafficLane.Client.Platform.Dialog.Model
         /// <summary>
         /// OpenCvの名前付きウィンドウのサイズ変更可否を取得、設定します。
         /// </summary>
-        public WindowMode WindowMode { get; set; }
+        public WindowFlags WindowMode { get; set; }
 
         /// <summary>
         /// OpenCvの名前付きウィンドウに表示する画像を取得、設定します。
@@ -108,7 +108,7 @@ namespace Teldalia.TrafficLane.Client.Platform.Dialog.Model
         /// <summary>
         /// OpenCvの名前付きウィンドウのプロパティを取得、設定します。
         /// </summary>
-        public WindowProperty PropertyId { get; set; }
+        public WindowPropertyFlags PropertyId { get; set; }
     }
 
     /// <summary>

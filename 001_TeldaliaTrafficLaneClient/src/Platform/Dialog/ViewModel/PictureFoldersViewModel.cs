@@ -369,7 +369,7 @@ namespace Teldalia.TrafficLane.Client.Platform.Dialog.ViewModel
 
             // Only shortcuts whose target is a directory are listed. Their TargetPath lets later
             // steps navigate to the target instead of the .lnk file.
-            var shortcuts = ShortcutHelper.GetShortcuts(storage).Where(x => x.Type == FileSystemType.Directory);
+            var shortcuts = ShortcutHelper.GetShortcuts(storage).Where(x => x.Type == FileSystemType.Folder);
             foreach (var shortcut in shortcuts)
             {
                 var pathIcon = IconReader.GetFileIcon(shortcut.FullName, IconReader.IconSize.SystemIconSize, true);

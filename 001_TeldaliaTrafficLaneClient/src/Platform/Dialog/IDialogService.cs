@@ -1,0 +1,16 @@
+using Teldalia.TrafficLane.Checker.Model;
+
+namespace Teldalia.TrafficLane.Client.Platform.Dialog
+{
+    /// <summary>
+    /// 画面遷移を行うサービスです。リクエストの型ごとの処理は実装クラスに定義します。
+    /// </summary>
+    public interface IDialogService
+    {
+        TResponse NavigateTo<TResponse>(IReturn<TResponse> request);
+
+        TResponse Get<TResponse>(IReturn<TResponse> request);
+
+        TResponse Dispose<TResponse>(IReturn<TResponse> request);
+    }
+}
