@@ -134,6 +134,13 @@ namespace Teldalia.TrafficLane.Batch
                 return;
             }
 
+            // 車線の色が未保有(-1)の行は、診断の色にならないので開始しない
+            if (_TargetItems.Exists(item => item.Info.LeftLineColor < 0 || item.Info.RightLineColor < 0))
+            {
+                MessageBox.Show("車線の色が設定されていない写真フォルダーがあります。", Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+
             foreach (FolderVDTO item in _TargetItems)
             {
                 item.Info.FolderStatus = NodeFolderStatuses.Waiting;

@@ -44,6 +44,15 @@ namespace Teldalia.TrafficLane.Batch.Tests
                 tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "R3").Checked = false;
                 Assert.Equal(new[] { "R1", "R2" }, grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["フォルダー名"].Value).OrderBy(n => n));
 
+                // Rows whose colours were never set (-1) do not start; the box saying so is closed by a timer.
+                using (var closer = new Timer { Interval = 300 })
+                {
+                    closer.Tick += (s, e) => Application.OpenForms.Cast<Form>().LastOrDefault(f => f != form)?.Close();
+                    closer.Start();
+                    FolderFixture.Find<Button>(form, "btnStart").PerformClick();
+                }
+                Assert.Null(action);
+
                 // All rows white/white, then R1 yellow on the left and no right line.
                 grid.SelectAll();
                 FolderFixture.Find<Button>(form, "btnSetLineColor").PerformClick();

@@ -146,8 +146,15 @@ namespace Teldalia.TrafficLane.Checker.Service
             log.標準偏差_剥離率 = criterion?.PopulationStandardDeviationRate;
             log.平均_マッチ率 = item.TemplateMatchingCriterion?.AverageMaxValue;
             log.標準偏差_マッチ率 = item.TemplateMatchingCriterion?.PopulationStandardDeviationMaxValue;
-            log.評価 = criterion?.Metadata?.Rating;
-            log.コメント = criterion?.Metadata?.Comment;
+            var metadata = criterion?.Metadata;
+            if (metadata == null)
+            {
+                return;
+            }
+            // The metadata belongs to the thread that made it (the client's UI thread), and this
+            // service may run on a pool thread.
+            Action read = () => { log.評価 = metadata.Rating; log.コメント = metadata.Comment; };
+            if (metadata.CheckAccess()) { read(); } else { metadata.Dispatcher.Invoke(read); }
         }
 
         private static void SetImages(CheckResultItem item, CheckResultItemLog log, string logFolder)

@@ -839,7 +839,7 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
         {
             // Each selected item is flipped, not set. Running the command on a mixed selection
             // marks some items and unmarks others.
-            foreach (var item in SelectedEntities) // 複数選択対応
+            foreach (var item in SelectedEntities.ToList()) // 複数選択対応（一覧の更新で選択が変わるので複製を回す）
             {
                 await this.ServiceContext.PutAsync(new CheckResultItemUpdateRequest(item)
                 {

@@ -548,7 +548,8 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
             var logFilePath = Path.Combine(ResultFolder, ResultFileName);
             if (this.currentCheckResultId == null)
             {
-                var response = await ServiceContext.PostAsync(new CheckResultItemFromLogRequest { LogFilePath = logFilePath });
+                // 読み戻した評価の BitmapMetadata は一覧 (UI スレッド) が読むので、このスレッドで作ります。
+                var response = ServiceContext.Post(new CheckResultItemFromLogRequest { LogFilePath = logFilePath });
                 this.currentCheckResultId = response.CheckResultId;
             }
 
@@ -731,8 +732,8 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
                 await ServiceContext.PostAsync(item);
             }
 
-            // Result.csv を書き出し
-            var lines = await ServiceContext.GetAsync(new CheckResultItemLogStringsRequest { CheckResultId = created.Id });
+            // Result.csv を書き出し（評価の BitmapMetadata は UI スレッドのものなので、このスレッドで読みます）
+            var lines = ServiceContext.Get(new CheckResultItemLogStringsRequest { CheckResultId = created.Id });
             ResultLogManager.LogFilePath = Path.Combine(resultFolder, ResultFileName);
             ResultLogManager.DoOutResultBackupData(lines);
 

@@ -37,6 +37,8 @@ namespace Teldalia.TrafficLane.Client.Platform.Helper
                 File.Copy(LogFilePath, Path.Combine(backupFolder, backupFileName), true);
             }
 
+            // 区画線が一本も見つからず結果画像が無いときは、結果フォルダがまだ無い
+            Directory.CreateDirectory(Path.GetDirectoryName(LogFilePath));
             File.WriteAllLines(LogFilePath, lines, new UTF8Encoding(true));
         }
     }
