@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using MemoCommonUpdater.Lib;
-using MemoCommonUpdater.Svc.ServiceAccess;
+using static MemoCommonUpdater.Svc.ServiceAccess;
 using MemoCommonUpdater.UpdateProvider;
 
 namespace MemoCommonUpdater

@@ -99,7 +99,7 @@ namespace MemoCommonUpdater.Lib
         /// The parse uses the current culture, so "1,5" and "1.5" read differently depending on the
         /// machine's locale. Failure gives 0.
         /// </summary>
-        public static decimal ToDecimal(object value)
+        public static decimal ToDecimal(this object value)
         {
             if (value == null)
             {

@@ -153,7 +153,7 @@ namespace MemoCommonUpdater.Lib {
     }
 
     /// <summary>指定したディレクトリの存在を確認して必要に応じて作成する</summary>
-    internal static bool ConfirmDirctory(string path) {
+    internal static bool ConfirmDirctory(this string path) {
       try {
         var FullPath = Path.GetFullPath(path);
         if (!Directory.Exists(FullPath)) Directory.CreateDirectory(FullPath);
