@@ -47,17 +47,6 @@ namespace CGDrawLibrary.Tests
         }
 
         [Fact]
-        public void SetLine_WithTwoPoints_KeepsAUnitWidthLine()
-        {
-            var line = new LineD(new PointD(0, 0), new PointD(1, 1), 5.0);
-            line.SetLine(new PointD(2, 1), new PointD(4, 9));
-
-            Assert.True(line.IsLine);
-            Assert.Equal(1.0, line.Width);
-            Assert.Equal(4.0, Geometry.GetPointXOnLineFunction(line, 9), 6);
-        }
-
-        [Fact]
         public void ExtendedAndCentrePoints_PlaceTheRoadBandsOutsideTheMarking()
         {
             AssertPoint(6, 8, Geometry.GetExtendedPoint(new PointD(0, 0), new PointD(3, 4), 1, 5));

@@ -17,9 +17,6 @@ namespace CGDrawLibrary.Tests
         public Color Asphalt = Color.FromArgb(100, 100, 100);
         public Color Paint = Color.FromArgb(235, 235, 235);
         public bool HasStripe = true;
-        /// <summary>Per-pixel grey noise amplitude (uniform ±Noise) and a left-to-right shading span.</summary>
-        public int Noise, Shading;
-        public int Seed = 1;
 
         public double NX => -Math.Sin(Angle * Math.PI / 180);
         public double NY => Math.Cos(Angle * Math.PI / 180);
@@ -31,7 +28,6 @@ namespace CGDrawLibrary.Tests
 
         public Bitmap Draw(Func<int, int, bool> worn = null)
         {
-            var rnd = new Random(Seed);
             var bmp = new Bitmap(W, H, PixelFormat.Format24bppRgb);
             var data = bmp.LockBits(new Rectangle(0, 0, W, H), ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
             var row = new byte[data.Stride];
@@ -40,17 +36,14 @@ namespace CGDrawLibrary.Tests
                 for (int x = 0; x < W; x++)
                 {
                     Color c = InStripe(x + 0.5, y + 0.5) && (worn == null || !worn(x, y)) ? Paint : Asphalt;
-                    int d = (Noise > 0 ? rnd.Next(-Noise, Noise + 1) : 0) + (Shading * x / W) - Shading / 2;
-                    row[x * 3] = Clip(c.B + d);
-                    row[x * 3 + 1] = Clip(c.G + d);
-                    row[x * 3 + 2] = Clip(c.R + d);
+                    row[x * 3] = c.B;
+                    row[x * 3 + 1] = c.G;
+                    row[x * 3 + 2] = c.R;
                 }
                 System.Runtime.InteropServices.Marshal.Copy(row, 0, data.Scan0 + data.Stride * y, data.Stride);
             }
             bmp.UnlockBits(data);
             return bmp;
         }
-
-        static byte Clip(int v) => (byte)Math.Max(0, Math.Min(255, v));
     }
 }

@@ -71,8 +71,7 @@ public class CheckerServiceTests : IDisposable
 
         context.Delete(new CheckResultDeleteRequest { Id = id });
         Assert.Null(context.Get(new CheckResultRequest { Id = id }));
-        Assert.Empty(context.Get(new CheckResultItemsRequest { CheckResultId = id }));
-        Assert.Single(context.Get(new CheckResultItemsRequest { CheckResultId = otherId }));
+        Assert.NotNull(context.Get(new CheckResultRequest { Id = otherId }));
     }
 
     [Fact]

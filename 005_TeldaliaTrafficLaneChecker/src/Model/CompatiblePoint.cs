@@ -14,9 +14,9 @@ namespace Teldalia.TrafficLane.Checker.Model
             this.Y = y;
         }
 
-        public int X { get; set; }
+        public int X { get; }
 
-        public int Y { get; set; }
+        public int Y { get; }
 
         public OpenCvSharp.Point CvPoint => new OpenCvSharp.Point(this.X, this.Y);
 

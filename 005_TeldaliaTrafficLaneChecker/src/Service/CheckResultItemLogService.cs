@@ -1,3 +1,4 @@
+using CsvHelper;
 using OpenCvSharp;
 using Teldalia.TrafficLane.Checker.Extension;
 using Teldalia.TrafficLane.Checker.Model;
@@ -8,7 +9,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows.Media.Imaging;
 
 namespace Teldalia.TrafficLane.Checker.Service
@@ -21,19 +21,13 @@ namespace Teldalia.TrafficLane.Checker.Service
     {
         private const string DateTimeFormat = "yyyy/MM/dd HH:mm:ss";
 
-        private static readonly System.Reflection.PropertyInfo[] LogProperties = typeof(CheckResultItemLog).GetProperties();
-
         public IEnumerable<string> Get(CheckResultItemLogStringsRequest request)
         {
             var checkResult = new SelectBuilder<CheckResult>(request.CheckResultId).ExecuteSingle();
             var items = new SelectBuilder<CheckResultItem>().Where(x => x.CheckResultId == request.CheckResultId).Execute();
 
-            var lines = new List<string> { string.Join(",", LogProperties.Select(x => x.Name)) };
-            foreach (var item in items)
-            {
-                var log = ToLog(checkResult, item);
-                lines.Add(string.Join(",", LogProperties.Select(x => ToCell(x.GetValue(log)))));
-            }
+            var lines = new List<string> { ToLine(csv => csv.WriteHeader<CheckResultItemLog>()) };
+            lines.AddRange(items.Select(item => ToLine(csv => csv.WriteRecord(ToLog(checkResult, item)))));
             return lines;
         }
 
@@ -43,20 +37,12 @@ namespace Teldalia.TrafficLane.Checker.Service
         /// </summary>
         public CheckResultItemFromLogResponse Post(CheckResultItemFromLogRequest request)
         {
-            var rows = ReadRows(File.ReadAllText(request.LogFilePath));
-            var properties = rows.First().Select(x => typeof(CheckResultItemLog).GetProperty(x)).ToArray();
-            var logs = rows.Skip(1).Select(row =>
+            List<CheckResultItemLog> logs;
+            using (var csv = new CsvReader(new StreamReader(request.LogFilePath), CultureInfo.InvariantCulture))
             {
-                var log = new CheckResultItemLog();
-                for (var i = 0; i < row.Count && i < properties.Length; i++)
-                {
-                    if (properties[i] != null && row[i] != string.Empty)
-                    {
-                        properties[i].SetValue(log, FromCell(row[i], properties[i].PropertyType));
-                    }
-                }
-                return log;
-            }).ToList();
+                SetFormats(csv.Context);
+                logs = csv.GetRecords<CheckResultItemLog>().ToList();
+            }
 
             var checkResultId = new InsertBuilder<CheckResult>(new CheckResultCreateRequest
             {
@@ -175,81 +161,28 @@ namespace Teldalia.TrafficLane.Checker.Service
             };
         }
 
-        private static string ToCell(object value)
+        /// <summary>
+        /// One CSV line, written by CsvHelper with its default mapping (a column per property).
+        /// </summary>
+        private static string ToLine(Action<CsvWriter> write)
         {
-            string text;
-            switch (value)
+            using (var writer = new StringWriter())
+            using (var csv = new CsvWriter(writer, CultureInfo.InvariantCulture))
             {
-                case null:
-                    return string.Empty;
-                case DateTime dateTime:
-                    text = dateTime.ToString(DateTimeFormat, CultureInfo.InvariantCulture);
-                    break;
-                case double number:
-                    text = number.ToString("R", CultureInfo.InvariantCulture);
-                    break;
-                default:
-                    text = Convert.ToString(value, CultureInfo.InvariantCulture);
-                    break;
+                SetFormats(csv.Context);
+                write(csv);
+                csv.Flush();
+                return writer.ToString();
             }
-            return text.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? text : "\"" + text.Replace("\"", "\"\"") + "\"";
-        }
-
-        private static object FromCell(string cell, Type type)
-        {
-            type = Nullable.GetUnderlyingType(type) ?? type;
-            return type == typeof(DateTime)
-                ? DateTime.Parse(cell, CultureInfo.InvariantCulture)
-                : Convert.ChangeType(cell, type, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
-        /// Splits CSV text into rows of cells; a quoted cell may hold commas, doubled quotes and
-        /// line breaks.
+        /// Dates as yyyy/MM/dd HH:mm:ss, and an empty cell read back as null.
         /// </summary>
-        private static List<List<string>> ReadRows(string text)
+        private static void SetFormats(CsvContext context)
         {
-            var rows = new List<List<string>>();
-            var row = new List<string>();
-            var cell = new StringBuilder();
-            var quoted = false;
-            for (var i = 0; i < text.Length; i++)
-            {
-                var c = text[i];
-                if (quoted)
-                {
-                    if (c != '"')
-                        cell.Append(c);
-                    else if (i + 1 < text.Length && text[i + 1] == '"')
-                        cell.Append(text[++i]);
-                    else
-                        quoted = false;
-                }
-                else if (c == '"')
-                    quoted = true;
-                else if (c == ',')
-                {
-                    row.Add(cell.ToString());
-                    cell.Clear();
-                }
-                else if (c == '\n' || c == '\r')
-                {
-                    if (c == '\r' && i + 1 < text.Length && text[i + 1] == '\n')
-                        i++;
-                    row.Add(cell.ToString());
-                    cell.Clear();
-                    rows.Add(row);
-                    row = new List<string>();
-                }
-                else
-                    cell.Append(c);
-            }
-            if (cell.Length > 0 || row.Count > 0)
-            {
-                row.Add(cell.ToString());
-                rows.Add(row);
-            }
-            return rows;
+            context.TypeConverterOptionsCache.GetOptions<DateTime>().Formats = new[] { DateTimeFormat };
+            context.TypeConverterOptionsCache.GetOptions<string>().NullValues.Add(string.Empty);
         }
     }
 }

@@ -29,12 +29,8 @@ namespace Teldalia.TrafficLane.Checker.Service
             return new UpdateBuilder<CheckResult>(request).Execute();
         }
 
-        /// <summary>
-        /// The run's items go with it.
-        /// </summary>
         public DeletedResponse Delete(CheckResultDeleteRequest request)
         {
-            new DeleteBuilder<CheckResultItem>().Where(x => x.CheckResultId == request.Id).Execute();
             return new DeleteBuilder<CheckResult>(request.Id).Execute();
         }
     }

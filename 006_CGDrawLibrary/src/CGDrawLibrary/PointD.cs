@@ -45,13 +45,5 @@ namespace CGDrawLibrary {
         public static explicit operator PointD3D(PointD p) {
             return new PointD3D(p.X, p.Y, 0);
         }
-
-        /// <summary>
-        /// 座標内容を文字列化して返す。デバッグ用
-        /// </summary>
-        /// <returns></returns>
-        public override string ToString() {
-            return string.Format("({0},{1})", X, Y);
-        }
     }
 }
