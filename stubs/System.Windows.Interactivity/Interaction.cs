@@ -23,11 +23,6 @@ namespace System.Windows.Interactivity
         /// </summary>
         public static BehaviorCollection GetBehaviors(DependencyObject obj)
         {
-            if (obj == null)
-            {
-                throw new ArgumentNullException(nameof(obj));
-            }
-
             var behaviors = (BehaviorCollection)obj.GetValue(BehaviorCollectionProperty);
             if (behaviors == null)
             {
@@ -40,7 +35,7 @@ namespace System.Windows.Interactivity
     }
 
     /// <summary>
-    /// The behaviours of one element: adding one attaches it to the element, removing one detaches it.
+    /// The behaviours of one element: adding one attaches it to the element.
     /// </summary>
     public sealed class BehaviorCollection : Collection<Behavior>
     {
@@ -55,29 +50,6 @@ namespace System.Windows.Interactivity
         {
             base.InsertItem(index, item);
             item.Attach(owner);
-        }
-
-        protected override void SetItem(int index, Behavior item)
-        {
-            this[index].Detach();
-            base.SetItem(index, item);
-            item.Attach(owner);
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            this[index].Detach();
-            base.RemoveItem(index);
-        }
-
-        protected override void ClearItems()
-        {
-            foreach (var behavior in this)
-            {
-                behavior.Detach();
-            }
-
-            base.ClearItems();
         }
     }
 }
