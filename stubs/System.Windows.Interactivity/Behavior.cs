@@ -17,7 +17,7 @@ namespace System.Windows.Interactivity
         /// <summary>
         /// Attaches the behaviour to an element.
         /// </summary>
-        public void Attach(DependencyObject dependencyObject)
+        internal void Attach(DependencyObject dependencyObject)
         {
             AssociatedObjectCore = dependencyObject;
             OnAttached();

@@ -36,9 +36,9 @@ namespace Teldalia.TrafficLane.Client.Main.Model
             this.WorkFolder = Path.Combine(Properties.Settings.Default.AIWorkFolderPath, workFolderName);
         }
 
-        public string StarterPath { get; }
+        private string StarterPath { get; }
 
-        public string ExePath { get; }
+        private string ExePath { get; }
 
         public string WorkFolder { get; }
 

@@ -348,11 +348,6 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
         public Visibility VisibleAIRoadArea => AIModule.RoadArea.IsInstalled ? Visibility.Visible : Visibility.Collapsed;
 
         /// <summary>
-        /// AI 評価の表示状態（モジュールがインストールされているときだけ表示）
-        /// </summary>
-        public Visibility VisibleAIEvaluation => AIModule.Evaluation.IsInstalled ? Visibility.Visible : Visibility.Collapsed;
-
-        /// <summary>
         /// 画像フォルダ選択コマンド
         /// </summary>
         public IActionCommand SelectSourceFolderCommand { get; }
@@ -420,7 +415,7 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
 
                     this.folderTemplateImages = files.Where(TemplateImage.IsTemplate).Select(x => new TemplateImage(x, null)).ToList();
                     SearchImages = new ObservableCollection<TrafficLaneImage>(files.Where(x => !TemplateImage.IsTemplate(x)).Select(x => new TrafficLaneImage(x)));
-                }, "画像を読み込み中...");
+                });
 
                 if (!SearchImages.Any())
                 {
@@ -480,7 +475,6 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
             {
                 CheckResultItemsViewModel.IsChecking = false;
                 Progress.Reset();
-                this.BusyContent = string.Empty;
                 this.CheckStatus = status;
                 Batch.Batch.IsRunningUnit = false;
             }
@@ -537,7 +531,6 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
             ClientCommands.SettingCommand.Execute(parameter);
             CheckService.ResetCriteria();
             OnPropertyChanged(nameof(this.VisibleAIRoadArea));
-            OnPropertyChanged(nameof(this.VisibleAIEvaluation));
         }
 
         /// <summary>
@@ -601,7 +594,6 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
                 }
 
                 var searchImage = images[i];
-                this.BusyContent = $"診断中... ({i + 1} / {images.Count})";
                 Batch.Batch.ViewUnitStatus((double)i / images.Count, $"{i + 1}/{images.Count} {searchImage.FileName}");
                 SelectedIndex = i;
 
@@ -719,7 +711,6 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
             }
 
             // 診断結果を登録
-            this.BusyContent = "診断結果を登録中...";
             var created = await ServiceContext.PostAsync(new CheckResultCreateRequest
             {
                 StartDateTime = startDateTime,
@@ -971,12 +962,6 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
         /// </summary>
         void ChangeCommandStatus()
         {
-            // コンストラクタでコマンドを作り終えるまでは何もしません。
-            if (this.SettingCommand == null)
-            {
-                return;
-            }
-
             this.SelectSourceFolderCommand.IsBusy = !CanEdit;
             this.SelectResultFolderCommand.IsBusy = !CanEdit;
             this.RunCommand.IsBusy = this.CheckStatus != CheckStatus.ReadyToRun && this.CheckStatus != CheckStatus.Finished;

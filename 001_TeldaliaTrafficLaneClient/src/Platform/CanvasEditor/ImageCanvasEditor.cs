@@ -114,7 +114,6 @@ namespace Teldalia.TrafficLane.Client.Platform.CanvasEditor
                 Detach();
                 mainCanvas = value;
                 Attach();
-                OnPropertyChanged();
             }
         }
 
@@ -139,7 +138,6 @@ namespace Teldalia.TrafficLane.Client.Platform.CanvasEditor
                 zoomMode = value;
                 isFreeZoom = false;
                 ApplyZoomMode();
-                OnPropertyChanged();
             }
         }
 

@@ -52,10 +52,10 @@ namespace Teldalia.TrafficLane.Client.Platform.Control.ProgressBar
         /// <summary>
         /// 処理中か
         /// </summary>
-        public bool IsRunning
+        private bool IsRunning
         {
             get => isRunning;
-            private set
+            set
             {
                 if (SetProperty(ref isRunning, value))
                 {

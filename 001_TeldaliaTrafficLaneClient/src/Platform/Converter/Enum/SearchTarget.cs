@@ -1,11 +1,9 @@
 namespace Teldalia.TrafficLane.Client.Platform.Converter.Enum
 {
     /// <summary>
-    /// 画像フォルダから読み込んだ画像の区分です（診断する検索画像か、テンプレート画像か）。
+    /// SearchTargetToBooleanConverter が扱う列挙型です（メンバーを名指しする呼び出し元はありません）。
     /// </summary>
     public enum SearchTarget
     {
-        SearchImage,
-        TemplateImage,
     }
 }

@@ -68,14 +68,6 @@ namespace Teldalia.TrafficLane.Client.Platform.Dialog.View
         }
 
         /// <summary>
-        /// 選択した項目のフォルダへ移動します。
-        /// </summary>
-        private void ButtonOpenClick(object sender, RoutedEventArgs e)
-        {
-            ViewModel?.UpdateParentFolder();
-        }
-
-        /// <summary>
         /// 選択したフォルダを診断するフォルダとします。
         /// </summary>
         private void ButtonOkClick(object sender, RoutedEventArgs e)
