@@ -113,6 +113,9 @@ public class CheckerServiceTests : IDisposable
             var read = context.Get(new XmlDeserializeRequest<CheckResultItemLog> { XmlFilePath = path }).DeserializedObject;
             Assert.Equal(comment, read.コメント);
             Assert.Equal(0.5, read.剥離率);
+            var document = new System.Xml.XmlDocument();
+            document.Load(path);
+            Assert.Equal(comment, document.DocumentElement["コメント"].InnerText);
         }
     }
 

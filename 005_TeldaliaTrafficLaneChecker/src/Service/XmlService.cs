@@ -13,7 +13,7 @@ namespace Teldalia.TrafficLane.Checker.Service
         {
             // dynamic: the serializer is made for the object's own type, not for object.
             string xml = TextSerializer.ToXml((dynamic)request.SerializableObject);
-            File.WriteAllText(request.XmlFilePath, xml);
+            File.WriteAllText(request.XmlFilePath, xml, System.Text.Encoding.Unicode);
             return new XmlSerializeResponse();
         }
 

@@ -994,8 +994,9 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
                         }
 
                         //　元データの読み取りからの書き戻し
-                        var modifiedItem = new CheckResultItemUpdateRequest(default(CheckResultItem))
+                        var modifiedItem = new CheckResultItemUpdateRequest(item)
                         {
+                            ModifiedItem = null,
                             CheckResultItemId = item.CheckResultItemId,
                             ResultImage = orignalResultImage,
                             MatchedRectangle = initRect,

@@ -348,6 +348,11 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
         public Visibility VisibleAIRoadArea => AIModule.RoadArea.IsInstalled ? Visibility.Visible : Visibility.Collapsed;
 
         /// <summary>
+        /// AI 評価の表示状態（モジュールがインストールされているときだけ表示）
+        /// </summary>
+        public Visibility VisibleAIEvaluation => AIModule.Evaluation.IsInstalled ? Visibility.Visible : Visibility.Collapsed;
+
+        /// <summary>
         /// 画像フォルダ選択コマンド
         /// </summary>
         public IActionCommand SelectSourceFolderCommand { get; }
@@ -531,6 +536,7 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
             ClientCommands.SettingCommand.Execute(parameter);
             CheckService.ResetCriteria();
             OnPropertyChanged(nameof(this.VisibleAIRoadArea));
+            OnPropertyChanged(nameof(this.VisibleAIEvaluation));
         }
 
         /// <summary>

@@ -139,27 +139,6 @@ namespace Teldalia.TrafficLane.Client.Platform.Check
         long GetMaxImageSize(IEnumerable<TrafficLaneImage> images);
 
         /// <summary>
-        /// 選択された画像のインデックスをキューに登録します。
-        /// </summary>
-        /// <param name="selectedIndex">選択されたインデックス</param>
-        /// <param name="queue">キュー</param>
-        /// <param name="maxImageSize">画像のメモリサイズの最大値</param>
-        /// <param name="images">画像</param>
-        void EnqueueSelectedImageIndex(int selectedIndex, IList<int> queue, long maxImageSize, IEnumerable<TrafficLaneImage> images);
-
-        /// <summary>
-        /// 選択された項目をキューに登録し、上限を超えた古い項目の画像を解放します。
-        /// </summary>
-        /// <typeparam name="T">項目の型</typeparam>
-        /// <param name="item">項目</param>
-        /// <param name="queue">キュー</param>
-        /// <param name="maxImageSize">画像のメモリサイズの最大値</param>
-        /// <param name="images">画像</param>
-        /// <param name="isInvalid">無効な項目か</param>
-        /// <param name="oldestImageSelector">解放する画像の取得方法</param>
-        void EnqueueSelectedImage<T>(T item, IList<T> queue, long maxImageSize, IEnumerable<TrafficLaneImage> images, Predicate<T> isInvalid = null, Func<T, TrafficLaneImage> oldestImageSelector = null);
-
-        /// <summary>
         /// 既定の比較基準を設定から読み直します。
         /// </summary>
         void ResetCriteria();

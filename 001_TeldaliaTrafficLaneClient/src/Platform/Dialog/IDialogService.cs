@@ -8,9 +8,5 @@ namespace Teldalia.TrafficLane.Client.Platform.Dialog
     public interface IDialogService
     {
         TResponse NavigateTo<TResponse>(IReturn<TResponse> request);
-
-        TResponse Get<TResponse>(IReturn<TResponse> request);
-
-        TResponse Dispose<TResponse>(IReturn<TResponse> request);
     }
 }
