@@ -134,11 +134,13 @@ namespace Teldalia.TrafficLane.Batch
                 tn.ImageIndex = (int)NodeFolderType.Non;
                 tn.Tag = finf;
 
+                // The root is in the tree before its subfolders are listed, so HideCheckBox finds
+                // their native item handles.
+                tr.Nodes.Add(tn);
+
                 // Lists the root's direct subfolders first so that setNodeChildren has child nodes
                 // to walk.
                 setNode(tn, false);
-
-                tr.Nodes.Add(tn);
                 // Expand runs before children are filled in, so nodes are added to an already
                 // expanded root.
                 tn.Expand();

@@ -371,7 +371,7 @@ namespace Teldalia.TrafficLane.Client.ViewSettings
 
         /// <summary>
         /// Radio buttons are only ever checked, check boxes toggle, and buttons run Command.Execute
-        /// directly, which skips Click handlers and CanExecute.
+        /// directly, which skips CanExecute; a button without a command raises its Click event.
         /// </summary>
         public void DoAction()
         {
@@ -411,7 +411,14 @@ namespace Teldalia.TrafficLane.Client.ViewSettings
                     return;
                 }
 
-                ctl.Command.Execute(null);
+                if (ctl.Command != null)
+                {
+                    ctl.Command.Execute(null);
+                }
+                else
+                {
+                    ctl.RaiseEvent(new RoutedEventArgs(System.Windows.Controls.Primitives.ButtonBase.ClickEvent));
+                }
             }
         }
     }

@@ -333,8 +333,8 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
                 IsBusy = true;
                 foreach (var item in Entities)
                 {
-                    // Only ResultImage is disposed here. SearchImage is not disposed by this path.
                     item.ResultImage.Dispose();
+                    item.SearchImage.Dispose();
                 }
                 this.Entities.Clear();
                 this.PreviousCommand = null;
@@ -436,8 +436,8 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
             {
                 var items = await ServiceContext.GetAsync(new CheckResultsRequest());
                 // When no id is given, the result with the latest StartDateTime is chosen.
-                // Aggregate throws if no results come back.
-                this.CheckResult = items.Aggregate((x, y) => x.StartDateTime > y.StartDateTime ? x : y);
+                // With no results CheckResult stays null and nothing is loaded.
+                this.CheckResult = items.DefaultIfEmpty().Aggregate((x, y) => x.StartDateTime > y.StartDateTime ? x : y);
             }
 
             // Canvas events and EditMode are set on the UI thread, because this method can
@@ -478,14 +478,14 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
             {
                 IsBusy = true;
 
-                // Viewing an item marks it as checked in the background. The selection is read
-                // again inside the task, so it can point to a different item by the time the task
-                // runs.
-                if (SelectedEntity?.HasBeenChecked == false)
+                // Viewing an item marks it as checked in the background. The item is taken before
+                // the task starts, so a later selection change does not redirect it.
+                var viewedEntity = SelectedEntity;
+                if (viewedEntity?.HasBeenChecked == false)
                 {
                     Task.Run(async () =>
                     {
-                        await ServiceContext.PutAsync(new CheckResultItemUpdateRequest(SelectedEntity)
+                        await ServiceContext.PutAsync(new CheckResultItemUpdateRequest(viewedEntity)
                         {
                             HasBeenChecked = true
                         });
@@ -1202,10 +1202,9 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
                 {
                     ns = "両";
                 }
-                // The label uses the stored position and criterion, not the edited ones. Any null
-                // reference is swallowed by the empty catch, which leaves the earlier text in
-                // place.
-                ns = @"  " + "No." + SelectedEntity.CheckResultItemId.ToString() + @"　" + SelectedEntity.ResultImage.FileName + @"　" + r + @"　" + SelectedEntity.CalculateExfoliationCriterion.Display + @"　　　" + ns + @"側の区画線です";
+                // The label uses the stored position and criterion, not the edited ones. With no
+                // selection the catch clears both labels.
+                ns = @"  " + "No." + SelectedEntity.CheckResultItemId.ToString() + @"　" + SelectedEntity.ResultImage.FileName + @"　" + r + @"　" + SelectedEntity.CalculateExfoliationCriterion?.Display + @"　　　" + ns + @"側の区画線です";
 
                 MessageStringData = ns;
 
@@ -1225,7 +1224,8 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
             }
             catch
             {
-
+                MessageStringData = string.Empty;
+                MessageEditStatus = string.Empty;
             }
         }
     }

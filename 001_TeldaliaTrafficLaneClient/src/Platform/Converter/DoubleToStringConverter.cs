@@ -16,8 +16,9 @@ namespace Teldalia.TrafficLane.Client.Platform.Converter
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Text that does not parse becomes 0, and log2 of 0 is negative infinity.
-            var scaleValue = double.TryParse(value.ToString(), out var tempValue) ? tempValue : 0;
+            // The leading 'x' from Convert is dropped. Text that does not parse becomes 0, and
+            // log2 of 0 is negative infinity.
+            var scaleValue = double.TryParse(value.ToString().TrimStart('x'), out var tempValue) ? tempValue : 0;
             return Math.Log(scaleValue, 2);
         }
     }

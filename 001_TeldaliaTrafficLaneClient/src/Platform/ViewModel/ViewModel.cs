@@ -217,7 +217,7 @@ namespace Teldalia.TrafficLane.Client.Platform.ViewModel
             catch (Exception ex)
             {
                 ExceptionHelper.WriteErrorLog(ex);
-                throw ex;
+                throw;
             }
             finally
             {

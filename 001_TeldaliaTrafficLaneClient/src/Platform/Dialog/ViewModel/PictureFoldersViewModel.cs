@@ -294,6 +294,11 @@ namespace Teldalia.TrafficLane.Client.Platform.Dialog.ViewModel
                     }
                 }
             }
+            catch (UnauthorizedAccessException e)
+            {
+                // A folder that cannot be read keeps only the "up" entry, so the user can go back.
+                Logger.Error($"[{e.GetType()}] Folder path: {storage}{Environment.NewLine}{e.Message}{Environment.NewLine}{e.StackTrace}");
+            }
             finally
             {
                 this.IsBusy = false;
