@@ -71,7 +71,7 @@ namespace MemoCommonUpdater
         {
             string url = "file:///";
             url += filePath;
-            url.Replace(@"\", "/");
+            url = url.Replace(@"\", "/");
 
             this.NotyfyPageBrowser.Navigate(url);
             this.NotyfyPageBrowser.Refresh();

@@ -133,25 +133,30 @@ namespace MemoCommonUpdater.Tests
             return form;
         }
 
-        /// <summary>Clicks the upload button, closing every message box it opens; returns how many it opened.</summary>
-        static int clickUpload(UploaderForm form)
+        /// <summary>Runs the action, closing every message box it opens; returns how many it opened.</summary>
+        static int closeBoxes(Action action)
         {
             int boxes = 0;
             using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
             {
                 timer.Tick += (s, e) =>
                 {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f != form).ToList())
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
                     {
                         boxes++;
                         f.Close();
                     }
                 };
                 timer.Start();
-                find<Button>(form, "BeginUploadButton").PerformClick();
+                action();
                 timer.Stop();
             }
             return boxes;
+        }
+
+        static int clickUpload(UploaderForm form)
+        {
+            return closeBoxes(() => find<Button>(form, "BeginUploadButton").PerformClick());
         }
 
         string makeZip()
@@ -195,7 +200,8 @@ namespace MemoCommonUpdater.Tests
                 find<TextBox>(form, "UpdateMemo").Text = "不具合修正";
                 find<TextBox>(form, "NotifyHTML").Text = "<p>新しいお知らせ</p>";
 
-                Assert.Equal(1, clickUpload(form));  // the success box
+                using (File.OpenRead(zip))  // the ZIP is open for reading in another program
+                    Assert.Equal(1, clickUpload(form));  // the success box
 
                 Assert.True(_server.ReadLatest("memo-upload", out decimal version, out string fileName, out string memo));
                 Assert.Equal(1.021m, version);
@@ -240,6 +246,22 @@ namespace MemoCommonUpdater.Tests
             Assert.Equal(1.020m, client().GetLatestUpdateVersion("memo-refuse"));
             Assert.Equal(0, client().GetSizeOfUpdateFile("memo-refuse"));
             Assert.Equal("<p>お知らせ</p>", text(client().GetNotyfyFileBytes("memo-refuse").Contents));
+        }
+
+        [Fact]
+        public void FileHelpers_ReadFileOpenElsewhere_AndReportAFailedTextWrite()
+        {
+            string path = Path.Combine(_work, "memo.txt");
+            File.WriteAllText(path, "メモ");
+            byte[] bytes = File.ReadAllBytes(path);
+            Type textFile = App.GetType("MemoCommonUpdater.Lib.TextFileManager");
+            object manager = Activator.CreateInstance(textFile, path, Enum.Parse(textFile.GetNestedType("FileOpenModeEnum"), "ReadWrite"));
+
+            using (File.OpenRead(path))
+                Assert.Equal(bytes, App.GetType("MemoCommonUpdater.Lib.PathUtils")
+                    .GetMethod("GetByteArrayFromFile", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { path }));
+            using (new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.None))  // locked: the error box, then false
+                Assert.Equal(1, closeBoxes(() => Assert.False((bool)textFile.GetMethod("WriteFile").Invoke(manager, null))));
         }
 
         [Fact]

@@ -27,7 +27,7 @@ namespace MemoCommonUpdater.Lib
                 {
                     byte[] result = null;
 
-                    using (FileStream fs = new FileStream(FilePath, FileMode.Open))
+                    using (FileStream fs = new FileStream(FilePath, FileMode.Open, FileAccess.Read))
                     {
                         result = new byte[fs.Length];
                         // A single Read is trusted to fill the whole buffer; the file length must

@@ -32,6 +32,7 @@ namespace MemoCommonUpdater.Lib
                 radius, form.Height - dia));
             // Form の Region を変更する
             form.Region = new Region(gp);
+            gp.Dispose();
         }
 
     }

@@ -24,7 +24,10 @@ namespace MemoCommonUpdater.Lib
             {
                 using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
-                    Image outimage = Image.FromStream(fs);
+                    // The image needs its stream for its whole life: it is read from a copy in memory.
+                    MemoryStream ms = new MemoryStream();
+                    fs.CopyTo(ms);
+                    Image outimage = Image.FromStream(ms);
                     fs.Close();
                     return outimage;
                 }
@@ -326,9 +329,9 @@ namespace MemoCommonUpdater.Lib
         {
             try
             {
-                // The bitmap is opened from the file path, and the source file stays locked until
-                // the bitmap is disposed.
-                Bitmap bmp = new Bitmap(photoPath);
+                // GetBitmap returns a copy with the Exif items that does not hold the file, so the
+                // original can be moved aside below.
+                Bitmap bmp = GetBitmap(photoPath);
 
                 PropertyItem[] items = bmp.PropertyItems;
 

@@ -142,9 +142,9 @@ namespace MemoCommonUpdater.Lib {
           }
         }
         string FileName = Path.GetFileName(destination);
-        // Replace strips every occurrence of the file name, not just the last one, so a folder
-        // whose name contains the file name also loses that part.
-        ConfirmDirctory(destination.Replace(FileName, ""));
+        // The destination's own folder is created; a folder whose name contains the file name
+        // keeps it.
+        ConfirmDirctory(Path.GetDirectoryName(destination));
         File.Copy(source, destination, true);
         return true;
       } catch {
@@ -253,7 +253,7 @@ namespace MemoCommonUpdater.Lib {
       try {
         if (File.Exists(filePath)) {
           byte[] Buffer = null;
-          using (System.IO.FileStream fs = new FileStream(filePath, FileMode.Open)) {
+          using (System.IO.FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read)) {
             Buffer = new byte[fs.Length];
             // A single Read call is assumed to fill the whole buffer; it is not checked against
             // the number of bytes actually read.
@@ -272,7 +272,7 @@ namespace MemoCommonUpdater.Lib {
     internal static bool CreateAndCopyFile(string filePath, byte[] contents) {
       try {
         // 出力先のディレクトリがなければ作る
-        PathUtils.ConfirmDirctory(filePath.Replace(Path.GetFileName(filePath), ""));
+        PathUtils.ConfirmDirctory(Path.GetDirectoryName(filePath));
         // 出力先のファイルがあったら削除
         PathUtils.DeleteFile(filePath, true);
         // ファイルを保存する

@@ -146,9 +146,8 @@ namespace MemoCommonUpdater.Lib {
       // ReadOnly only blocks saving; line edits are still allowed in memory.
       if (_fileMode == FileOpenModeEnum.ReadOnly) return false;
       try {
-        // The result of writeFile is discarded, so this returns true even when the write fails.
-        writeFile();
-        return true;
+        // writeFile shows its own error and returns false when the write fails.
+        return writeFile();
       } catch (Exception ex) {
         MessageBox.Show(ex.ToString());
         return false;

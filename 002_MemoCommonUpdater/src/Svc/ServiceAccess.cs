@@ -19,12 +19,12 @@ namespace MemoCommonUpdater.Svc
       return int.Parse(ret);
     }
 
-    internal static int InvokeStringService(string methodName, string args)
+    internal static string InvokeStringService(string methodName, string args)
     {
       var ret = invokeServiceCommon(methodName, args);
 
       if (ret == string.Empty) { ret = "-1"; }
-      return int.Parse(ret);
+      return ret;
     }
 
     private static string invokeServiceCommon(string methodName, string args)
