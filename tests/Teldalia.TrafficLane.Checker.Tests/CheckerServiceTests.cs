@@ -119,6 +119,35 @@ public class CheckerServiceTests : IDisposable
         }
     }
 
+    [Fact]
+    public void Inserts_OnManyThreads_GetDistinctKeys()
+    {
+        var ids = new System.Collections.Concurrent.ConcurrentBag<int>();
+        System.Threading.Tasks.Parallel.For(0, 1000, i => ids.Add(new InsertBuilder<CheckResult>(new CheckResultCreateRequest { SourceFolder = "parallel" }).Execute().Id));
+
+        Assert.Equal(1000, ids.Distinct().Count());
+        Assert.Equal(ids.OrderBy(x => x), Database.RcCheckResult.Where(x => x.SourceFolder == "parallel").Select(x => x.CheckResultId).OrderBy(x => x));
+    }
+
+    [Fact]
+    public void Filter_AfterAThrow_NeitherRepeatsMatchesNorHidesTheError()
+    {
+        var ids = new[] { context.Post(new CheckResultCreateRequest()).Id, context.Post(new CheckResultCreateRequest()).Id };
+        var thrown = false;
+        var found = new SelectBuilder<CheckResult>().Where(x =>
+        {
+            if (x.CheckResultId == ids[1] && !thrown)
+            {
+                thrown = true;
+                throw new InvalidOperationException();
+            }
+            return ids.Contains(x.CheckResultId);
+        }).Execute();
+        Assert.Equal(ids, found.Select(x => x.CheckResultId));
+
+        Assert.Throws<InvalidOperationException>(() => new SelectBuilder<CheckResult>().Where(x => throw new InvalidOperationException()).Execute());
+    }
+
     /// <summary>
     /// Images can't be run here, so each detection and preparation service is only built the way
     /// ServiceContext builds it: every constructor parameter must find its manager by name.

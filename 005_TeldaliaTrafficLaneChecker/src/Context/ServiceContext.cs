@@ -1,4 +1,5 @@
 using Teldalia.TrafficLane.Checker.Model;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
@@ -138,15 +139,15 @@ namespace Teldalia.TrafficLane.Checker.Context
         private object GetService(System.Type requestType, System.Type serviceType)
         {
             object service = null;
-            // Reuses an existing service instance of this type, so one service object may serve
-            // several request types.
-            if ((service = RequestServiceCache.Values.FirstOrDefault(x => x.GetType().Equals(serviceType))) == null)
-            {
-                service = CreateInstance(serviceType);
-            }
-
             lock (LockObject)
             {
+                // Reuses an existing service instance of this type, so one service object may serve
+                // several request types.
+                if ((service = RequestServiceCache.Values.FirstOrDefault(x => x.GetType().Equals(serviceType))) == null)
+                {
+                    service = CreateInstance(serviceType);
+                }
+
                 if (!RequestServiceCache.ContainsKey(requestType))
                 {
                     RequestServiceCache.Add(requestType, service);
@@ -170,13 +171,12 @@ namespace Teldalia.TrafficLane.Checker.Context
                 }
 
                 object manager;
-                // The lookup is unlocked, so two threads can each create and add an instance of
-                // the same manager.
-                if ((manager = ManagerCache.FirstOrDefault(x => x.GetType().Equals(managerType))) == null)
+                // The lookup and the add share the lock, so each manager is created once.
+                lock (LockObject)
                 {
-                    manager = CreateInstance(managerType);
-                    lock (LockObject)
+                    if ((manager = ManagerCache.FirstOrDefault(x => x.GetType().Equals(managerType))) == null)
                     {
+                        manager = CreateInstance(managerType);
                         ManagerCache.Add(manager);
                     }
                 }
@@ -205,7 +205,7 @@ namespace Teldalia.TrafficLane.Checker.Context
         /// </summary>
         private static readonly IEnumerable<System.Type> ManagerTypes = AssemblyTypes.Where(x => x.Name.EndsWith(ManagerSuffix)).ToList();
         private static readonly IEnumerable<System.Type> ServiceTypes = AssemblyTypes.Where(x => x.Name.EndsWith(ServiceSuffix)).ToList();
-        private static readonly IDictionary<System.Type, object> RequestServiceCache = new Dictionary<System.Type, object>();
+        private static readonly IDictionary<System.Type, object> RequestServiceCache = new ConcurrentDictionary<System.Type, object>();
         private static readonly IList<object> ManagerCache = new List<object>(ManagerTypes.Count());
 
 

@@ -30,7 +30,7 @@ namespace Teldalia.TrafficLane.Checker.Detection
                 {
                     ContoursDrawnImage = contoursMat,
                     Contour = contourPoints,
-                    Vertex = this.GetContourVertex(contourPoints, contoursMat.Width, contoursMat.Height, request.Option.Position),
+                    Vertex = this.GetContourVertex(contourPoints.ToList(), contoursMat.Width, contoursMat.Height, request.Option.Position),
                 };
             }
         }
@@ -50,7 +50,7 @@ namespace Teldalia.TrafficLane.Checker.Detection
                         .OrderBy(x => x.X)
                         .First();
                     // Each chosen point is removed so that later corners cannot pick the same
-                    // point; this also changes the caller's contour list.
+                    // point; the caller passes a copy, so its contour keeps them.
                     contour.Remove(contourVertex.NorthWest);
 
                     contourVertex.NorthEast = contour

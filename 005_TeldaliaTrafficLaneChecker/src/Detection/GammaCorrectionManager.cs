@@ -61,6 +61,8 @@ namespace Teldalia.TrafficLane.Checker.Detection
                 V.ConvertTo(hsvCh[2], hsvCh[2].Type());
 
                 Cv2.Merge(hsvCh, hsvImg);
+                foreach (var channel in hsvCh) channel.Dispose();
+                V.Dispose();
                 correctedImage = hsvImg.CvtColor(ColorConversionCodes.HSV2BGR);
             }
 

@@ -33,8 +33,8 @@ namespace Teldalia.TrafficLane.Checker.Detection
         }
 
         /// <summary>
-        /// Initial thresholds, used only until LineColorCheckMode is first assigned. The
-        /// initializer does not run the setter, so these differ from the ForAuto set.
+        /// Initial thresholds, used only until LineColorCheckMode is first assigned: the ForAuto
+        /// set, as the initial mode reports.
         /// </summary>
         private static LineColorCheckParameter[] parametersByMode = new LineColorCheckParameter[]
         {
@@ -42,15 +42,15 @@ namespace Teldalia.TrafficLane.Checker.Detection
             {
                 Color = LineColor.White,
                 HueLower = 0, HueUpper = 255,
-                SaturationLower = 0, SaturationUpper = 100,
+                SaturationLower = 0, SaturationUpper = 80,
                 ValueLower = 50, ValueUpper = 255
             },
             new LineColorCheckParameter()
             {
                 Color = LineColor.Orange,
                 HueLower = 0, HueUpper = 50,
-                SaturationLower = 30, SaturationUpper = 255,
-                ValueLower = 32, ValueUpper = 255
+                SaturationLower = 50, SaturationUpper = 255,
+                ValueLower = 21, ValueUpper = 255
             }
         };
 
@@ -169,9 +169,10 @@ namespace Teldalia.TrafficLane.Checker.Detection
                     checkImage.FillConvexPoly(contourPoints, Scalar.White);
                     maskImage.CopyTo(checkImage, checkImage);
 
-                    // Sums contour areas of the painted pixels, so holes inside a painted blob are
-                    // counted as painted.
-                    var whiteArea = checkImage.FindContoursAsArray(RetrievalModes.List, ContourApproximationModes.ApproxTC89L1).Sum(x => Cv2.ContourArea(x));
+                    // Sums the outer contour areas of the painted pixels less the areas of the holes
+                    // inside them (the second level of the two-level hierarchy).
+                    checkImage.FindContours(out var contours, out var hierarchy, RetrievalModes.CComp, ContourApproximationModes.ApproxTC89L1);
+                    var whiteArea = contours.Select((x, i) => hierarchy[i].Parent < 0 ? Cv2.ContourArea(x) : -Cv2.ContourArea(x)).Sum();
                     // Rate is a percentage. Example: 1200 painted out of a 1600 contour area gives
                     // 75.
                     return new LineColorCheckResponse()
@@ -220,6 +221,9 @@ namespace Teldalia.TrafficLane.Checker.Detection
             // channel is in range.
             Cv2.BitwiseAnd(hsv[0], hsv[1], maskMat);
             Cv2.BitwiseAnd(maskMat, hsv[2], maskMat);
+            hsvMat.Dispose();
+            binaryMat.Dispose();
+            foreach (var channel in hsv) channel.Dispose();
             return maskMat;
         }
     }

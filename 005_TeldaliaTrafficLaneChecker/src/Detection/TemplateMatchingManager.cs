@@ -52,6 +52,7 @@ namespace Teldalia.TrafficLane.Checker.Detection
                     var outputFilePath = request.SearchImage.FilePath;
                     var directory = Path.GetDirectoryName(outputFilePath);
                     directory = Path.Combine(directory, "AI", "env");
+                    Directory.CreateDirectory(directory);
                     var fileName = Path.GetFileNameWithoutExtension(outputFilePath);
 
                     // The copy is sized to TargetRectangle, so the search image and mask are

@@ -39,11 +39,11 @@ namespace Teldalia.TrafficLane.Checker.Model {
 
         /// <summary>
         /// Writes a single CSV row; the spaces are stripped from RectangleData so commas separate
-        /// the fields. The statistics, rating and comment come out empty when they are not
-        /// available.
+        /// the fields, and numbers take a full stop whatever the culture. The statistics, rating
+        /// and comment come out empty when they are not available.
         /// </summary>
-        public override string ToString() => $"{SourceFileName},{RectangleData.Replace(" ", string.Empty)},{MinValue},{MaxValue},{MatchedCriterion?.AverageMaxValue}," +
-            $"{MatchedCriterion?.PopulationStandardDeviationMaxValue}," +
+        public override string ToString() => FormattableString.Invariant($"{SourceFileName},{RectangleData.Replace(" ", string.Empty)},{MinValue},{MaxValue},{MatchedCriterion?.AverageMaxValue},") +
+            FormattableString.Invariant($"{MatchedCriterion?.PopulationStandardDeviationMaxValue},") +
             $"{(MatchedCriterion?.Metadata as BitmapMetadata)?.Rating},{(MatchedCriterion?.Metadata as BitmapMetadata)?.Comment}";
 
         public void Dispose() {

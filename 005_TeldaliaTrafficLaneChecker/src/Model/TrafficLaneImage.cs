@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
 using System.Windows.Media.Imaging;
 using Drawing = System.Drawing;
 
@@ -12,13 +13,13 @@ namespace Teldalia.TrafficLane.Checker.Model
 {
     /// <summary>
     /// Only FilePath, ContourPoints, RoadGammaAverage and IsSizeSetByShell32 are serialized; every
-    /// cache field is NonSerialized and comes back null or zero after deserialization.
+    /// cache field is NonSerialized and comes back null or zero after deserialization, and the Mat
+    /// is then read from FilePath again.
     /// </summary>
     [Serializable]
     public class TrafficLaneImage : IDisposable
     {
-        [NonSerialized]
-        private long bytePerPixcel = 3L;
+        private const long bytePerPixcel = 3L;
 
         [NonSerialized]
         private Func<Mat> sourceReloadFactory;
@@ -72,6 +73,13 @@ namespace Teldalia.TrafficLane.Checker.Model
         {
         }
 
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            this.sourceReloadFactory = () => new Mat(this.FilePath, ImreadModes.Color);
+            this.source = new Lazy<Mat>(this.sourceReloadFactory);
+        }
+
         /// <summary>
         /// オリジナル画像 初めて参照されるときにLazic実験が発火します
         /// </summary>
@@ -81,9 +89,10 @@ namespace Teldalia.TrafficLane.Checker.Model
             get => this.source.Value;
             set
             {
-                // Assigning disposes the current Mat and bitmap, then makes the new value the
-                // reload factory, so later Unload calls return this same Mat object.
-                this.Unload(() => value);
+                // Assigning disposes the current Mat and bitmap; the new value is read until the
+                // next Unload, which disposes it and reloads through the kept factory.
+                this.Unload();
+                this.source = new Lazy<Mat>(() => value);
             }
         }
 
@@ -481,7 +490,9 @@ namespace Teldalia.TrafficLane.Checker.Model
                 catch
                 {
                     System.Threading.Thread.Sleep(10);
-                    // A second failure here is not caught and propagates to the caller.
+                    // The retry reads the stream from its start again; a second failure here is
+                    // not caught and propagates to the caller.
+                    this.memoryBmpFrame.Position = 0;
                     return BitmapFrame.Create(this.memoryBmpFrame);
                 }
             }

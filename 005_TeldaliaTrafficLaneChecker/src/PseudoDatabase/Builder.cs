@@ -82,7 +82,7 @@ namespace Teldalia.TrafficLane.Checker.PseudoDatabase
 
         /// <summary>
         /// Returns the one match, or the first of several matches, or default(TEntity) when nothing
-        /// matches or every attempt threw.
+        /// matches; when every attempt throws, the last attempt's exception is thrown.
         /// </summary>
         public TEntity ExecuteSingle()
         {
@@ -105,7 +105,7 @@ namespace Teldalia.TrafficLane.Checker.PseudoDatabase
                     }
 
                 }
-                catch { }
+                catch when (j < 99) { }
                 System.Threading.Thread.Sleep(1);
             }
             try
@@ -158,32 +158,33 @@ namespace Teldalia.TrafficLane.Checker.PseudoDatabase
             try
             {
                 // ToArray can throw if another thread changes the list mid-copy; each throw
-                // retries after 1 ms, up to 1000 times, and the final result may be partial or
-                // empty.
+                // retries after 1 ms, up to 1000 times, and the last attempt's exception is
+                // thrown.
                 for (int j = 0; j < 1000; j++)
                 {
                     try
                     {
+                        // Each attempt starts over, so a retry after a partial pass adds no match
+                        // twice.
+                        filteredEntities.Clear();
                         TEntity[] snapshot = this.Database.ToArray();
                         for (int i = 0; i < snapshot.Length; i++)
                         {
                             TEntity p = snapshot[i];
-                            // Matches already added before a throw are kept, so a retry that
-                            // succeeds after a partial pass adds them again.
                             if (this.AndPredicates == null || this.AndPredicates.All(x => x(p)))
                                 if (this.OrPredicates == null || this.OrPredicates.Any(x => x(p)))
                                     filteredEntities.Add(p);
                         }
                         break; //ロックされていない
                     }
-                    catch { }
+                    catch when (j < 999) { }
                     System.Threading.Thread.Sleep(1);
                 }
 
             }
             catch (Exception)
             {
-                return filteredEntities;
+                throw;
             }
             finally
             {

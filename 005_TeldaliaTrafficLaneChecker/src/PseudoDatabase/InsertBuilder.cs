@@ -34,48 +34,53 @@ namespace Teldalia.TrafficLane.Checker.PseudoDatabase
             this.IsBusy_Insert = true;
 
             int id = 0;
-            // ToArray or Max may throw while another thread writes; up to 1000 retries. If all of
-            // them fail, id stays 0 and the check below throws.
-            for (int i = 0; i < 1000; i++)
+            // The key is taken and the entity added under the list's lock, so inserts on other
+            // threads can't take the same key or add at the same time.
+            lock (this.Database)
             {
+                // ToArray or Max may throw while another thread writes; up to 1000 retries. If all of
+                // them fail, id stays 0 and the check below throws.
+                for (int i = 0; i < 1000; i++)
+                {
+                    try
+                    {
+                        var array = this.Database.ToArray();
+                        // Keys are max + 1, so with keys {1, 2, 5} the new key is 6, not 4; an empty
+                        // list starts at 1.
+                        id = array.Length == 0 ? 1 : array.Max(x => x.IntegerKey) + 1;//IDが配列の添え字に一致しないこともあるのでLengthを使わない
+                    }
+                    catch
+                    {
+                        System.Threading.Thread.Sleep(1);
+                        continue;
+                    }
+                    break;
+                }
+                if (id < 1)
+                    throw new Exception("コレクションに関連したエラーにより、新たなインデックス番号を作成できませんでした。");
+
                 try
                 {
-                    var array = this.Database.ToArray();
-                    // Keys are max + 1, so with keys {1, 2, 5} the new key is 6, not 4; an empty
-                    // list starts at 1.
-                    id = array.Length == 0 ? 1 : array.Max(x => x.IntegerKey) + 1;//IDが配列の添え字に一致しないこともあるのでLengthを使わない
+                    var e = Activator.CreateInstance<T>();
+
+                    var fr = createRequest.GetType().GetProperties();
+                    foreach (PropertyInfo requestTypePorperty in fr)
+                    {
+                        PropertyInfo entityTypeProperty = typeof(T).GetProperty(requestTypePorperty.Name);
+                        if (entityTypeProperty != null)
+                            if (entityTypeProperty.CanWrite)
+                                entityTypeProperty.SetValue(e, requestTypePorperty.GetValue(createRequest));
+                    }
+
+                    // Assigned after the property copy so that any key value in the request is
+                    // overwritten.
+                    e.IntegerKey = id;
+                    this.Database.Add(e);
                 }
-                catch
+                finally
                 {
-                    System.Threading.Thread.Sleep(1);
-                    continue;
+                    this.IsBusy_Insert = false;
                 }
-                break;
-            }
-            if (id < 1)
-                throw new Exception("コレクションに関連したエラーにより、新たなインデックス番号を作成できませんでした。");
-
-            try
-            {
-                var e = Activator.CreateInstance<T>();
-
-                var fr = createRequest.GetType().GetProperties();
-                foreach (PropertyInfo requestTypePorperty in fr)
-                {
-                    PropertyInfo entityTypeProperty = typeof(T).GetProperty(requestTypePorperty.Name);
-                    if (entityTypeProperty != null)
-                        if (entityTypeProperty.CanWrite)
-                            entityTypeProperty.SetValue(e, requestTypePorperty.GetValue(createRequest));
-                }
-
-                // Assigned after the property copy so that any key value in the request is
-                // overwritten.
-                e.IntegerKey = id;
-                this.Database.Add(e);
-            }
-            finally
-            {
-                this.IsBusy_Insert = false;
             }
 
             return new CreatedResponse()
