@@ -106,6 +106,8 @@ namespace CGDrawLibrary.Tests
                 Assert.True(Math.Abs(rate - share) < 0.1, $"share {share:F3} rate {rate:F3}");
                 Assert.True(rate > last + 0.1, $"rate {rate:F3} after {last:F3}");
                 last = rate;
+                // A failure partway is passed on, not shown as a rate.
+                Assert.ThrowsAny<Exception>(() => new RateCulc().CulcRateOfExfoliation(resBmp, null, points));
             }
         }
     }

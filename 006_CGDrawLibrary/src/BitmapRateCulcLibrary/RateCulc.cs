@@ -123,8 +123,10 @@ namespace BitmapRateCulcLibrary
         public double CulcRateOfExfoliation(Image image , Point[] points)
         {
             // image2 is an averaged copy used for the level statistics.
-            Image image2 = Opt.MtxaToBitMap(Opt.MtxaAverageRgb24(Opt.BitMapToMtxa((Bitmap)image), 7));
-            return CulcRateOfExfoliation(image, image2, points);
+            using (Image image2 = Opt.MtxaToBitMap(Opt.MtxaAverageRgb24(Opt.BitMapToMtxa((Bitmap)image), 7)))
+            {
+                return CulcRateOfExfoliation(image, image2, points);
+            }
         }
 
 
@@ -336,7 +338,10 @@ namespace BitmapRateCulcLibrary
 			}
 			catch (Exception ex)
 			{
-
+				// A failure partway leaves the counts partial, so it is passed on instead of a rate.
+				if( g != null ) { g.Dispose(); }
+				if( g2 != null ) { g2.Dispose(); }
+				throw;
 			}
 
 			if( g != null ) { g.Dispose(); g=null;}

@@ -2911,11 +2911,11 @@ namespace CGDrawLibrary
 			PointD cp4 = PointD.Empty;//結局の計算
 			PointD pp1 = PointD.Empty;//結局の計算
 			PointD pp2 = PointD.Empty;//結局の計算
-			// Each vertex adds at most three points per side, so three per input point plus a
-			// margin of 40 bounds both buffers.
-			PointD[] rP = new PointD[points.Length * 3 + 40]; //求める座標
+			// A segment bevelled at both ends adds four points to one side, so four per input
+			// point plus a margin of 40 bounds both buffers.
+			PointD[] rP = new PointD[points.Length * 4 + 40]; //求める座標
 			int cnt1 = 0;
-			PointD[] rP2 = new PointD[points.Length * 3 + 40]; //求める座標
+			PointD[] rP2 = new PointD[points.Length * 4 + 40]; //求める座標
 			int cnt2 = 0;
 
 			double hW = 0.0;

@@ -160,11 +160,13 @@ namespace CGDrawLibrary.Optic
 
     public void SetColorPosition(int r, int g, int b)
     {
-      // IsWhite only becomes true here and is never reset, so once it is set on an instance it
-      // stays set.
       if( r==g && g==b && r>128)
       {
         IsWhite = true;
+      }
+      else
+      {
+        IsWhite = false;
       }
       double g2, b2;
       rotateByGammaDash(g, b, out g2, out b2);
@@ -184,9 +186,8 @@ namespace CGDrawLibrary.Optic
       setAlpha(t);
       _Brightness = (int)r2;
       double l = Math.Sqrt((g2*g2) + (b2*b2));
-      // Black or any colour with no component along the white axis gives a brightness of 0, and
-      // this integer division then throws DivideByZeroException.
-      _Saturation = (int)((l * 100) / _Brightness);
+      // Black or a colour whose brightness truncates to 0 gets saturation 0, as in RgbToBrSaAx2.
+      _Saturation = _Brightness == 0 ? 0 : (int)((l * 100) / _Brightness);
     }
 
     public void GetColorDelta(int r, int g, int b, out double l, out double e)

@@ -114,9 +114,7 @@ namespace CGDrawLibrary.Optic
                 // The search starts one step away from index, so the current extreme is never
                 // returned.
                 index -= 1;
-                // For the leftward case, index 0 after the step is rejected too, so Extremes[0] is
-                // never reached from here.
-                if (index < 1) return -1;
+                if (index < 0) return -1;
                 for (int i = index; i > -1; i--) if (Extremes[i].IsMax == true) return i;
             }
             else
@@ -141,10 +139,8 @@ namespace CGDrawLibrary.Optic
             int count = Extremes.Count;
             if (isPrev == true)
             {
-                // After the step, index 0 is rejected as in the overload without a rate, so
-                // Extremes[0] is never a leftward result.
                 index -= 1;
-                if (index < 1) return -1;
+                if (index < 0) return -1;
 
                 ExtremeInfo info;
                 for (int i = index; i > -1; i--)
@@ -180,7 +176,7 @@ namespace CGDrawLibrary.Optic
             if (isPrev == true)
             {
                 index -= 1;
-                if (index < 1) return -1;
+                if (index < 0) return -1;
                 for (int i = index; i > -1; i--) if (Extremes[i].IsMin == true) return i;
             }
             else
@@ -201,11 +197,10 @@ namespace CGDrawLibrary.Optic
         public int GetMinExtremeIndex_MinCountBetween(int idx1, int idx2)
         {
             // Both ends are excluded. With idx1 2 and idx2 6, min becomes 3 and the loop runs over
-            // 4 and 5, so index 3 is also skipped by the min+1 start.
+            // 3 to 5.
             int min = Math.Min(idx1, idx2) + 1;
             int max = Math.Max(idx1, idx2); //最大値なので含まない
-            // Adjacent indices leave nothing between them. When the gap is exactly two, min+1
-            // equals max and the loop simply does not run, so -1 is returned.
+            // Adjacent indices leave nothing between them, so -1 is returned.
             if (min == max) return -1;
 
             // This is a sentinel above any expected extreme Count. Ties keep the leftmost minimum
@@ -213,7 +208,7 @@ namespace CGDrawLibrary.Optic
             int count = 100000000;
             int index = -1;
             ExtremeInfo info;
-            for (int i = min+1; i < max; i++) //グルーピングは必ず、始まりは大きい値が来るので、始点は必ずスルーする
+            for (int i = min; i < max; i++) //グルーピングは必ず、始まりは大きい値が来るので、始点は必ずスルーする
             {
                 info = Extremes[i]; //上記の通りスタートが極小値
                 
@@ -246,9 +241,7 @@ namespace CGDrawLibrary.Optic
             if (isPrev == true)
             {
                 index -= 1;
-                // The leftward search scans every maximum down to 1 but never index 0, for the
-                // same reason as the other Next searches.
-                if (index < 1) return -1;
+                if (index < 0) return -1;
                 for (int i = index; i > -1; i--)
                 {
                     info = Extremes[i];

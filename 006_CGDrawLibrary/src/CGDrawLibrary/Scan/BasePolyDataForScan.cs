@@ -476,6 +476,9 @@ namespace CGDrawLibrary.Scan {
 
             ScanTargetValueMode sItem = ScanTargetValueMode.Non;
 
+            Lines_Count = 0;
+            PolySet_Count = 0;
+
             if (p.Length < 1) {
                 return;
             }
@@ -688,9 +691,11 @@ namespace CGDrawLibrary.Scan {
                         lineItem.Values.Add(ScanFunctionIndex.TxX, listFTxX[ln.ObjIndex]);
                         lineItem.Values.Add(ScanFunctionIndex.TxY, listFTxY[ln.ObjIndex]);
                     }
-                    if (++src >= listLine_Count) break;
                 }
+                if (++src >= listLine_Count) break;
             }
+
+            if (Lines_Count < 2) return;
 
             mmD = new MaxMinD();
             isInitMmD = false;
@@ -783,7 +788,7 @@ namespace CGDrawLibrary.Scan {
                         PartLineForSacn bfLine = null;
                         if (listLX_Count > 0) {
                             foreach (PartLineForSacn ln in listLX) {
-                                if (srcA <= 0) {
+                                if (srcA % 2 == 0) {
                                     srcA++;
                                     bfLine = ln;
                                     if (srcA < listLX_Count) {

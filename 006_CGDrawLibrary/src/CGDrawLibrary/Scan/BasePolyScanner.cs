@@ -303,11 +303,11 @@ namespace CGDrawLibrary.Scan
         /// <param name="x1"></param>
         protected virtual void scanX(double x0, double x1)
         {
-            // Example in Round mode: x0 0.3 and x1 2.8 give x2 2 and x3 3, so after the span 0 to
-            // 3, column 3 is reported once more on its own.
+            // Example in Round mode: x0 0.3 and x1 2.8 give x2 2 and x3 3, so the span 0 to 2 is
+            // reported, then column 3 on its own.
             double x2 = toInt(x0 + Math.Truncate(x1 - x0)); //左
             int x3 = toInt(x1); //右
-            ChangeX(toInt(x0), x3, _ValueForScan, _ValueForScan);
+            ChangeX(toInt(x0), (int)x2, _ValueForScan, _ValueForScan);
 
             //余る場合は右左と独立させた方法で描画
             if (x2 < x3)

@@ -231,15 +231,15 @@ namespace CGDrawLibrary.Scan
             // overlapping the clip range.
             if (CGCulc.TestAreaAB(minX, maxX, x0, x1 + 0.4999))
             {
-                // The span is clamped before the Y delegates run, so the interpolated start and
-                // end values belong to the clipped ends, not the polygon edges.
-                if (x0 < minX) { x0 = minX; }
-                if (x1 > maxX) { x1 = maxX; }
-
+                // The Y delegates take the polygon edges before the span is clamped, so the
+                // values at the clipped ends are read from the edge-to-edge interpolation.
                 foreach (SetInnerScanYValueDG dg in _SetInnerScanYValue)
                 {
                     dg(lines, y, x0, x1);
                 }
+
+                if (x0 < minX) { x0 = minX; }
+                if (x1 > maxX) { x1 = maxX; }
                 scanX(x0, x1);
             }
         }
@@ -247,7 +247,7 @@ namespace CGDrawLibrary.Scan
         protected override void scanX(double x0,double x1)
         {
             // b is where a span of whole-pixel length starting at x0 ends; when it falls short of
-            // e, the end pixel e is sent again on its own so it is still written.
+            // e, the end pixel e is sent on its own.
             double b = toInt(x0 + Math.Truncate(x1 - x0));
             int e = toInt(x1);
 
@@ -259,7 +259,7 @@ namespace CGDrawLibrary.Scan
 
             // The X delegates must run first: ChangeX receives _ValueForScan and _ValueForScan2 as
             // the start and end values of this span.
-            ChangeX(toInt(x0),e,_ValueForScan,_ValueForScan2);
+            ChangeX(toInt(x0),(int)b,_ValueForScan,_ValueForScan2);
             if (b < e) { ChangeX(e, e, _ValueForScan, _ValueForScan2); }
 
             return;

@@ -478,7 +478,7 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 					{
 						down = intersectionLeft;
 					}
-					if (dbRight < intersectionRight)
+					if (dbRight > intersectionRight)
 					{
 						up = intersectionRight;
 					}
@@ -498,7 +498,7 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 							PointF[] pointFs2 = new PointF[] {
 								Geometry.ToPointF(lp2),Geometry.ToPointF(lp1),
 								Geometry.ToPointF(bp1),Geometry.ToPointF(bp2)};
-							g2.FillPolygon(new SolidBrush(Color.White), pointFs2);
+							g2.FillPolygon(Brushes.White, pointFs2);
 							g2.Dispose();
 							mtxa2 = Opt.BitMapToMtxa(b2);
 						}
@@ -512,7 +512,7 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 							PointF[] pointFs2 = new PointF[] {
 								Geometry.ToPointF(bxp2),Geometry.ToPointF(bxp1),
 								Geometry.ToPointF(bxbp1),Geometry.ToPointF(bxbp2)};
-							g2.FillPolygon(new SolidBrush(Color.White), pointFs2);
+							g2.FillPolygon(Brushes.White, pointFs2);
 							g2.Dispose();
 							mtxa2 = Opt.BitMapToMtxa(b2);
 						}
@@ -626,7 +626,7 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 					{
 						down = intersectionLeft;
 					}
-					if (dbRight < intersectionRight)
+					if (dbRight > intersectionRight)
 					{
 						up = intersectionRight;
 					}
@@ -644,7 +644,7 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 							PointF[] pointFs2 = new PointF[] {
 								Geometry.ToPointF(lp2),Geometry.ToPointF(lp1),
 								Geometry.ToPointF(bp1),Geometry.ToPointF(bp2)};
-							g2.FillPolygon(new SolidBrush(Color.White), pointFs2);
+							g2.FillPolygon(Brushes.White, pointFs2);
 							g2.Dispose();
 							mtxa2 = Opt.BitMapToMtxa(b2);
 						}
@@ -658,7 +658,7 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 							PointF[] pointFs2 = new PointF[] {
 								Geometry.ToPointF(bxp2),Geometry.ToPointF(bxp1),
 								Geometry.ToPointF(bxbp1),Geometry.ToPointF(bxbp2)};
-							g2.FillPolygon(new SolidBrush(Color.White), pointFs2);
+							g2.FillPolygon(Brushes.White, pointFs2);
 							g2.Dispose();
 							mtxa2 = Opt.BitMapToMtxa(b2);
 						}
