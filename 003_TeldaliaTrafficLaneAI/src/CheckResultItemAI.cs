@@ -75,14 +75,12 @@ namespace Teldalia.TrafficLane.AI
         /// </summary>
         public void SetXYForAI()
         {
-            var me = this;
-
-            var fullW = me.PhotoWidth;
-            var fullH = me.PhotoHeight;
-            var tgtW = me.幅;
-            var tgtH = me.高さ;
-            var cnsX = me.X座標;
-            var cnsY = me.Y座標;
+            var fullW = PhotoWidth;
+            var fullH = PhotoHeight;
+            var tgtW = 幅;
+            var tgtH = 高さ;
+            var cnsX = X座標;
+            var cnsY = Y座標;
 
             // The crop is 128 by 128 pixels and is taken so the region's centre sits at its
             // midpoint.
@@ -98,8 +96,8 @@ namespace Teldalia.TrafficLane.AI
             clipX = cnsX - clipSZ_W + half_W;
             clipY = cnsY - clipSZ_H + half_H;
 
-            me.X = clipX + (clipSZ_W - half_W);
-            me.Y = clipY + (clipSZ_H - half_H);
+            X = clipX + (clipSZ_W - half_W);
+            Y = clipY + (clipSZ_H - half_H);
         }
 
     }

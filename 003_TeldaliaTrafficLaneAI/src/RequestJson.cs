@@ -29,9 +29,9 @@ namespace Teldalia.TrafficLane.AI
 		/// pairs.
 		/// </summary>
 		static RequestJson() {
-			var ss = new System.Runtime.Serialization.Json.DataContractJsonSerializerSettings();
-			ss.UseSimpleDictionaryFormat = true;
-			SerializerDic = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(Dictionary<String, List<RequestJson>>), ss);
+			var settings = new System.Runtime.Serialization.Json.DataContractJsonSerializerSettings();
+			settings.UseSimpleDictionaryFormat = true;
+			SerializerDic = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(Dictionary<String, List<RequestJson>>), settings);
 		}
 
 	}
@@ -54,9 +54,9 @@ namespace Teldalia.TrafficLane.AI
 		/// plain string keys map onto the dictionary.
 		/// </summary>
 		static ResultJson() {
-			var ss = new System.Runtime.Serialization.Json.DataContractJsonSerializerSettings();
-			ss.UseSimpleDictionaryFormat = true;
-			SerializerDic = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(Dictionary<String, ResultJson>), ss);
+			var settings = new System.Runtime.Serialization.Json.DataContractJsonSerializerSettings();
+			settings.UseSimpleDictionaryFormat = true;
+			SerializerDic = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(Dictionary<String, ResultJson>), settings);
 		}
 	}
 }

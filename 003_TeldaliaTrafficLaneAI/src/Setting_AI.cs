@@ -89,25 +89,25 @@ namespace Teldalia.TrafficLane.AI {
         /// </summary>
         private static XmlNode getNode(string name, bool ismake) {
             int idx = 0;
-            string [] ways = name.Split ('/');
-            if (ways.Length < 1) {
+            string [] names = name.Split ('/');
+            if (names.Length < 1) {
                 return null;
             }
             // A path beginning with '/' or an empty name has an empty first segment and resolves
             // to nothing, even when ismake is set.
-            if (ways[0] == null || ways[0] == "") {
+            if (names[0] == null || names[0] == "") {
                 return null;
             }
             XmlNode cnod = null;
             foreach (XmlNode nod in _Xdoc.ChildNodes) {
-                if (nod.Name.ToLower () == ways[0].ToLower ()) {
+                if (nod.Name.ToLower () == names[0].ToLower ()) {
                     cnod = nod;
                     break;
                 }
             }
             if (cnod == null) {
                 if (ismake) {
-                    XmlElement elm = _Xdoc.CreateElement(ways[0]);
+                    XmlElement elm = _Xdoc.CreateElement(names[0]);
                     _Xdoc.AppendChild (elm);
                     cnod = elm;
                 }
@@ -116,8 +116,8 @@ namespace Teldalia.TrafficLane.AI {
                 }
             }
             ++idx;
-            if (idx < ways.Length) {
-                cnod = getNode (cnod, ways, idx, ismake);
+            if (idx < names.Length) {
+                cnod = getNode (cnod, names, idx, ismake);
             }
             return cnod;
         }
