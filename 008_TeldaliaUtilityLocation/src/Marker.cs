@@ -40,14 +40,12 @@ namespace Teldalia.Utility.Location
             // Each value packs a numerator in the low four bytes and a denominator in the high
             // four bytes, as read by the platform's byte order. Adding 0x100000000 sets the
             // denominator to 1, so 45 degrees becomes 45/1.
-            var values = new[]
+            return new[]
             {
                 Convert.ToUInt64(degree + 0x100000000),
                 Convert.ToUInt64(minute + 0x100000000),
                 GetGpsSecondsFromGeoSeconds(second)
             };
-
-            return values;
         }
 
         public static ulong GetGpsSecondsFromGeoSeconds(double seconds)
@@ -61,10 +59,10 @@ namespace Teldalia.Utility.Location
 
         public static double NormalizeGpsValue(ulong value)
         {
-            var temp = BitConverter.GetBytes(value);
+            var bytes = BitConverter.GetBytes(value);
 
-            var dividend = BitConverter.ToInt32(temp, 0);
-            var divisor = BitConverter.ToInt32(temp, 4);
+            var dividend = BitConverter.ToInt32(bytes, 0);
+            var divisor = BitConverter.ToInt32(bytes, 4);
 
             // A zero divisor gives infinity or NaN rather than throwing.
             return 1.0 * dividend / divisor;
