@@ -18,7 +18,7 @@ namespace Teldalia.TrafficLane.Batch
     public class RequestInfEventArgs : EventArgs
     {
         public Boolean CanAIRoadArea = false;       // AI道路エリア利用可否フラグ(true=可、false=不可)
-        public int CheckStatus = -1;                // 射影変換進行状況（-1：未実行、0：実行中、1：終了）
+        public int CheckStatus = -1;                // 呼出元の診断状況（-1：未取得、0以上：呼出元の CheckStatus の値）
     }
 
     // バッチ動作イベントデータ
@@ -45,7 +45,7 @@ namespace Teldalia.TrafficLane.Batch
         // 処理中の対象配列　備考
         public static string RunningTargetComment = "";
 
-        // 射影変換処理中フラグ
+        // 一括処理中フラグ
         public static bool IsRunning = false;
 
         // 処理キャンセル

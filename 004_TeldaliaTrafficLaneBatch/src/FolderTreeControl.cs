@@ -485,7 +485,7 @@ namespace Teldalia.TrafficLane.Batch
         private const int TVIS_STATEIMAGEMASK = 0xF000;
         private const int TV_FIRST = 0x1100;
         /// <summary>
-        /// TV_FIRST + 63 is the code that chooses the TVM_SETITEM message variant.
+        /// TV_FIRST + 63 is TVM_SETITEMW, the Unicode variant that matches the CharSet.Auto marshalling.
         /// </summary>
         private const int TVM_SETITEM = TV_FIRST + 63;
 

@@ -14,7 +14,7 @@ namespace Teldalia.TrafficLane.Batch
         /// FolderTreeControl.
         /// </summary>
         protected NodeFolderType _FolderType;                                   // フォルダー種別（0:空, 1:写真フォルダ、2：診断結果フォルダ）
-        protected NodeFolderStatuses _FolderStatus;                             // フォルダー状態（0：待機中、1：処理中、2：キャンセルされた、3：処理終了、9：エラー発生）
+        protected NodeFolderStatuses _FolderStatus;                             // フォルダー状態（0：対象外、1：待機中、2：処理中、3：キャンセルされた、4：処理終了、5：エラー発生）
         protected String _FolderComment = "";                                   // 備考（フォルダの処理時に備考として出力する言葉) 右クリック処理などで設定され、自動処理では出力される
         protected int _PhotoCount = 0;                                          // 写真フォルダの場合の画像数                      
         /// <summary>
