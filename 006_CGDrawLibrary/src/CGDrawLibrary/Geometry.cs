@@ -2616,7 +2616,7 @@ namespace CGDrawLibrary
 					return ok;
 				}
 
-				int num = (int)((p.Length - 1) / 3);
+				int num = (p.Length - 1) / 3;
 				int numA = num;
 				int jk = 1;
 				for (int i = 0; i < culctime; i++)
@@ -2744,7 +2744,7 @@ namespace CGDrawLibrary
 					return ok;
 				}
 
-				int num = (int)((p.Length - 1) / 3);
+				int num = (p.Length - 1) / 3;
 				int numA = num;
 				int jk = 1;
 				for (int i = 0; i < culctime; i++)
@@ -3686,7 +3686,7 @@ namespace CGDrawLibrary
 			//点が矩形の中にあるかを求める
 			for (int i = 0; i < points.Length; i++)
 			{
-				pps[i] = new PointD((double)points[i].X, (double)points[i].Y);
+				pps[i] = new PointD(points[i].X, points[i].Y);
 				isIn[i] = Geometry.IsInRect(points[i], rect);
 			}
 
@@ -3700,8 +3700,8 @@ namespace CGDrawLibrary
 				LineD line = new LineD(pps[0], pps[1], 1.0d);
 				LineD[] lines = new LineD[4];
 				PointD[] plus = CGCulc.GetRectPoints(
-					new PointD((double)rect.X, (double)rect.Y),
-					new PointD((double)rect.Right, (double)rect.Bottom));
+					new PointD(rect.X, rect.Y),
+					new PointD(rect.Right, rect.Bottom));
 				List<PointD> ppp = new List<PointD>();
 				ppp.AddRange(plus);
 				ppp.Add(plus[0]);

@@ -403,7 +403,7 @@ namespace CGDrawLibrary
                 // infinite line.
                 if (this.isXBase == true)
                 {
-                    x2 = (double)x;
+                    x2 = x;
 
                     if (x2 < this.minX)
                     {
@@ -417,7 +417,7 @@ namespace CGDrawLibrary
                 }
                 else
                 {
-                    y2 = (double)y;
+                    y2 = y;
 
                     if (y2 < this.minY)
                     {
