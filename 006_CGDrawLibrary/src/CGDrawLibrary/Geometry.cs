@@ -2900,10 +2900,10 @@ namespace CGDrawLibrary
 			double dX = 0.0;
 			double dY = 0.0;
 			double th = 0.0;
-			double a1 = 0.0;
-			double a2 = 0.0;
-			double a3 = 0.0;
-			double a4 = 0.0;
+			double startOffset = 0.0;
+			double endAngle = 0.0;
+			double endOffset = 0.0;
+			double halfWidth = 0.0;
 			double ang = 0.0;
 			PointD cp1 = PointD.Empty;//結局の計算
 			PointD cp2 = PointD.Empty;//結局の計算
@@ -2918,9 +2918,6 @@ namespace CGDrawLibrary
 			PointD[] rP2 = new PointD[points.Length * 4 + 40]; //求める座標
 			int cnt2 = 0;
 
-			double hW = 0.0;
-			// hW holds the full width. Every offset below divides by 2 to get the half width.
-			hW = width;
 
 			cP = points[lastIdx];//一番最後の要素を
 
@@ -2972,11 +2969,11 @@ namespace CGDrawLibrary
 						{
 							// A cosine of exactly 0 would divide by zero, so the offset is capped
 							// at ten times the width.
-							a1 = hW * 10.0;
+							startOffset = width * 10.0;
 						}
 						else
 						{
-							a1 = hW / Math.Abs(Math.Cos((th - ang))) / 2.0;
+							startOffset = width / Math.Abs(Math.Cos((th - ang))) / 2.0;
 						}
 					}
 					else
@@ -2987,49 +2984,49 @@ namespace CGDrawLibrary
 							dX,
 							dY);
 
-						a1 = hW / 2.0;
+						startOffset = width / 2.0;
 					}
 
 					if (i < lastIdx - 1)
 					{
-						a2 = GetAngleEnP2L(
+						endAngle = GetAngleEnP2L(
 							bbP,
 							nP,
 							nnP);
 
-						if (Math.Cos((ang - a2)) == 0.0)
+						if (Math.Cos((ang - endAngle)) == 0.0)
 						{
-							a3 = hW * 10.0;
+							endOffset = width * 10.0;
 						}
 						else
 						{
-							a3 = hW / Math.Abs(Math.Cos(ang - a2)) / 2.0;
+							endOffset = width / Math.Abs(Math.Cos(ang - endAngle)) / 2.0;
 						}
 					}
 					else
 					{
 						dY = nP.X - bbP.X;
 						dX = -nP.Y + bbP.Y;
-						a2 = GetArcTan(
+						endAngle = GetArcTan(
 							dX,
 							dY);
 
-						a3 = hW / 2.0;
+						endOffset = width / 2.0;
 					}
 
-					cp1.X = Math.Cos(th) * a1 + bbP.X;
-					cp1.Y = Math.Sin(th) * a1 + bbP.Y;
+					cp1.X = Math.Cos(th) * startOffset + bbP.X;
+					cp1.Y = Math.Sin(th) * startOffset + bbP.Y;
 
-					cp2.X = Math.Cos(a2) * a3 + nP.X;
-					cp2.Y = Math.Sin(a2) * a3 + nP.Y;
+					cp2.X = Math.Cos(endAngle) * endOffset + nP.X;
+					cp2.Y = Math.Sin(endAngle) * endOffset + nP.Y;
 
-					cp3.X = Math.Cos(a2 + Math.PI) * a3 + nP.X;
-					cp3.Y = Math.Sin(a2 + Math.PI) * a3 + nP.Y;
+					cp3.X = Math.Cos(endAngle + Math.PI) * endOffset + nP.X;
+					cp3.Y = Math.Sin(endAngle + Math.PI) * endOffset + nP.Y;
 
-					cp4.X = Math.Cos(th + Math.PI) * a1 + bbP.X;
-					cp4.Y = Math.Sin(th + Math.PI) * a1 + bbP.Y;
+					cp4.X = Math.Cos(th + Math.PI) * startOffset + bbP.X;
+					cp4.Y = Math.Sin(th + Math.PI) * startOffset + bbP.Y;
 
-					a4 = hW / 2.0;
+					halfWidth = width / 2.0;
 
 					dY = nP.X - bbP.X;
 					dX = -nP.Y + bbP.Y;
@@ -3041,16 +3038,16 @@ namespace CGDrawLibrary
 					// A join longer than 1.5 widths is bevelled. On the outer side two
 					// square-offset points replace the long corner, and the inner side keeps the
 					// corner point.
-					if (a1 > hW * 1.5 && i > 0)
+					if (startOffset > width * 1.5 && i > 0)
 					{
 						bP = GetMiddleP(cP, nP);
 
 						if (GetLL(cp1, bP) > GetLL(cp4, bP))
 						{
-							pp1.X = Math.Cos(ang) * a4 + bbP.X;
-							pp1.Y = Math.Sin(ang) * a4 + bbP.Y;
-							pp2.X = Math.Cos(th) * a4 + bbP.X;
-							pp2.Y = Math.Sin(th) * a4 + bbP.Y;
+							pp1.X = Math.Cos(ang) * halfWidth + bbP.X;
+							pp1.Y = Math.Sin(ang) * halfWidth + bbP.Y;
+							pp2.X = Math.Cos(th) * halfWidth + bbP.X;
+							pp2.Y = Math.Sin(th) * halfWidth + bbP.Y;
 
 							rP[cnt1] = pp2;
 							cnt1++;
@@ -3061,10 +3058,10 @@ namespace CGDrawLibrary
 						}
 						else
 						{
-							pp1.X = Math.Cos(ang + Math.PI) * a4 + bbP.X;
-							pp1.Y = Math.Sin(ang + Math.PI) * a4 + bbP.Y;
-							pp2.X = Math.Cos(th + Math.PI) * a4 + bbP.X;
-							pp2.Y = Math.Sin(th + Math.PI) * a4 + bbP.Y;
+							pp1.X = Math.Cos(ang + Math.PI) * halfWidth + bbP.X;
+							pp1.Y = Math.Sin(ang + Math.PI) * halfWidth + bbP.Y;
+							pp2.X = Math.Cos(th + Math.PI) * halfWidth + bbP.X;
+							pp2.Y = Math.Sin(th + Math.PI) * halfWidth + bbP.Y;
 							rP2[cnt2] = pp2;
 							cnt2++;
 							rP2[cnt2] = pp1;
@@ -3082,17 +3079,17 @@ namespace CGDrawLibrary
 					}
 
 					//始点終点のストアド
-					if (a3 > hW * 1.5 && i < lastIdx)
+					if (endOffset > width * 1.5 && i < lastIdx)
 					{
 						//中点追加
 						bP = GetMiddleP(bbP, nnP);
 
 						if (GetLL(cp2, bP) > GetLL(cp3, bP))
 						{
-							pp1.X = Math.Cos(ang) * a4 + nP.X;
-							pp1.Y = Math.Sin(ang) * a4 + nP.Y;
-							pp2.X = Math.Cos(a2) * a4 + nP.X;
-							pp2.Y = Math.Sin(a2) * a4 + nP.Y;
+							pp1.X = Math.Cos(ang) * halfWidth + nP.X;
+							pp1.Y = Math.Sin(ang) * halfWidth + nP.Y;
+							pp2.X = Math.Cos(endAngle) * halfWidth + nP.X;
+							pp2.Y = Math.Sin(endAngle) * halfWidth + nP.Y;
 
 							rP[cnt1] = pp1;
 							cnt1++;
@@ -3103,10 +3100,10 @@ namespace CGDrawLibrary
 						}
 						else
 						{
-							pp1.X = Math.Cos(ang + Math.PI) * a4 + nP.X;
-							pp1.Y = Math.Sin(ang + Math.PI) * a4 + nP.Y;
-							pp2.X = Math.Cos(a2 + Math.PI) * a4 + nP.X;
-							pp2.Y = Math.Sin(a2 + Math.PI) * a4 + nP.Y;
+							pp1.X = Math.Cos(ang + Math.PI) * halfWidth + nP.X;
+							pp1.Y = Math.Sin(ang + Math.PI) * halfWidth + nP.Y;
+							pp2.X = Math.Cos(endAngle + Math.PI) * halfWidth + nP.X;
+							pp2.Y = Math.Sin(endAngle + Math.PI) * halfWidth + nP.Y;
 							rP[cnt1] = cp2;
 							cnt1++;
 							rP2[cnt2] = pp1;
@@ -3177,10 +3174,10 @@ namespace CGDrawLibrary
 			double dX = 0.0;
 			double dY = 0.0;
 			double th = 0.0;
-			double a1 = 0.0;
-			double a2 = 0.0;
-			double a3 = 0.0;
-			double a4 = 0.0;
+			double startOffset = 0.0;
+			double endAngle = 0.0;
+			double endOffset = 0.0;
+			double halfWidth = 0.0;
 			double ang = 0.0;
 			PointD cp1 = PointD.Empty;//結局の計算
 			PointD cp2 = PointD.Empty;//結局の計算
@@ -3193,8 +3190,6 @@ namespace CGDrawLibrary
 			DPointD[] rP = new DPointD[points.Length * 4 + 40]; //求める座標
 			int cnt1 = 0;
 
-			double hW = 0.0;
-			hW = width;
 
 			cP = points[lastIdx];//一番最後の要素を
 
@@ -3239,11 +3234,11 @@ namespace CGDrawLibrary
 
 						if (Math.Cos((th - ang)) == 0.0)
 						{
-							a1 = hW * 10.0;
+							startOffset = width * 10.0;
 						}
 						else
 						{
-							a1 = hW / Math.Abs(Math.Cos((th - ang))) / 2.0;
+							startOffset = width / Math.Abs(Math.Cos((th - ang))) / 2.0;
 						}
 					}
 					else
@@ -3254,49 +3249,49 @@ namespace CGDrawLibrary
 							dX,
 							dY);
 
-						a1 = hW / 2.0;
+						startOffset = width / 2.0;
 					}
 
 					if (i < lastIdx - 1)
 					{
-						a2 = GetAngleEnP2L(
+						endAngle = GetAngleEnP2L(
 							bbP,
 							nP,
 							nnP);
 
-						if (Math.Cos((ang - a2)) == 0.0)
+						if (Math.Cos((ang - endAngle)) == 0.0)
 						{
-							a3 = hW * 10.0;
+							endOffset = width * 10.0;
 						}
 						else
 						{
-							a3 = hW / Math.Abs(Math.Cos(ang - a2)) / 2.0;
+							endOffset = width / Math.Abs(Math.Cos(ang - endAngle)) / 2.0;
 						}
 					}
 					else
 					{
 						dY = nP.X - bbP.X;
 						dX = -nP.Y + bbP.Y;
-						a2 = GetArcTan(
+						endAngle = GetArcTan(
 							dX,
 							dY);
 
-						a3 = hW / 2.0;
+						endOffset = width / 2.0;
 					}
 
-					cp1.X = Math.Cos(th) * a1 + bbP.X;
-					cp1.Y = Math.Sin(th) * a1 + bbP.Y;
+					cp1.X = Math.Cos(th) * startOffset + bbP.X;
+					cp1.Y = Math.Sin(th) * startOffset + bbP.Y;
 
-					cp2.X = Math.Cos(a2) * a3 + nP.X;
-					cp2.Y = Math.Sin(a2) * a3 + nP.Y;
+					cp2.X = Math.Cos(endAngle) * endOffset + nP.X;
+					cp2.Y = Math.Sin(endAngle) * endOffset + nP.Y;
 
-					cp3.X = Math.Cos(a2 + Math.PI) * a3 + nP.X;
-					cp3.Y = Math.Sin(a2 + Math.PI) * a3 + nP.Y;
+					cp3.X = Math.Cos(endAngle + Math.PI) * endOffset + nP.X;
+					cp3.Y = Math.Sin(endAngle + Math.PI) * endOffset + nP.Y;
 
-					cp4.X = Math.Cos(th + Math.PI) * a1 + bbP.X;
-					cp4.Y = Math.Sin(th + Math.PI) * a1 + bbP.Y;
+					cp4.X = Math.Cos(th + Math.PI) * startOffset + bbP.X;
+					cp4.Y = Math.Sin(th + Math.PI) * startOffset + bbP.Y;
 
-					a4 = hW / 2.0;
+					halfWidth = width / 2.0;
 
 					dY = nP.X - bbP.X;
 					dX = -nP.Y + bbP.Y;
@@ -3305,16 +3300,16 @@ namespace CGDrawLibrary
 						dX,
 						dY);
 
-					if (a1 > hW * 1.5 && i > 0)
+					if (startOffset > width * 1.5 && i > 0)
 					{
 						bP = GetMiddleP(cP, nP);
 
 						if (GetLL(cp1, bP) > GetLL(cp4, bP))
 						{
-							pp1.X = Math.Cos(ang) * a4 + bbP.X;
-							pp1.Y = Math.Sin(ang) * a4 + bbP.Y;
-							pp2.X = Math.Cos(th) * a4 + bbP.X;
-							pp2.Y = Math.Sin(th) * a4 + bbP.Y;
+							pp1.X = Math.Cos(ang) * halfWidth + bbP.X;
+							pp1.Y = Math.Sin(ang) * halfWidth + bbP.Y;
+							pp2.X = Math.Cos(th) * halfWidth + bbP.X;
+							pp2.Y = Math.Sin(th) * halfWidth + bbP.Y;
 
 							rP[cnt1].P1 = pp2;
 							rP[cnt1].P2 = cp4;
@@ -3325,10 +3320,10 @@ namespace CGDrawLibrary
 						}
 						else
 						{
-							pp1.X = Math.Cos(ang + Math.PI) * a4 + bbP.X;
-							pp1.Y = Math.Sin(ang + Math.PI) * a4 + bbP.Y;
-							pp2.X = Math.Cos(th + Math.PI) * a4 + bbP.X;
-							pp2.Y = Math.Sin(th + Math.PI) * a4 + bbP.Y;
+							pp1.X = Math.Cos(ang + Math.PI) * halfWidth + bbP.X;
+							pp1.Y = Math.Sin(ang + Math.PI) * halfWidth + bbP.Y;
+							pp2.X = Math.Cos(th + Math.PI) * halfWidth + bbP.X;
+							pp2.Y = Math.Sin(th + Math.PI) * halfWidth + bbP.Y;
 							rP[cnt1].P1 = cp1;
 							rP[cnt1].P2 = pp2;
 							cnt1++;
@@ -3345,17 +3340,17 @@ namespace CGDrawLibrary
 					}
 
 					//始点終点のストアド
-					if (a3 > hW * 1.5 && i < lastIdx)
+					if (endOffset > width * 1.5 && i < lastIdx)
 					{
 						//中点追加
 						bP = GetMiddleP(bbP, nnP);
 
 						if (GetLL(cp2, bP) > GetLL(cp3, bP))
 						{
-							pp1.X = Math.Cos(ang) * a4 + nP.X;
-							pp1.Y = Math.Sin(ang) * a4 + nP.Y;
-							pp2.X = Math.Cos(a2) * a4 + nP.X;
-							pp2.Y = Math.Sin(a2) * a4 + nP.Y;
+							pp1.X = Math.Cos(ang) * halfWidth + nP.X;
+							pp1.Y = Math.Sin(ang) * halfWidth + nP.Y;
+							pp2.X = Math.Cos(endAngle) * halfWidth + nP.X;
+							pp2.Y = Math.Sin(endAngle) * halfWidth + nP.Y;
 
 							rP[cnt1].P1 = pp1;
 							rP[cnt1].P2 = cp3;
@@ -3366,10 +3361,10 @@ namespace CGDrawLibrary
 						}
 						else
 						{
-							pp1.X = Math.Cos(ang + Math.PI) * a4 + nP.X;
-							pp1.Y = Math.Sin(ang + Math.PI) * a4 + nP.Y;
-							pp2.X = Math.Cos(a2 + Math.PI) * a4 + nP.X;
-							pp2.Y = Math.Sin(a2 + Math.PI) * a4 + nP.Y;
+							pp1.X = Math.Cos(ang + Math.PI) * halfWidth + nP.X;
+							pp1.Y = Math.Sin(ang + Math.PI) * halfWidth + nP.Y;
+							pp2.X = Math.Cos(endAngle + Math.PI) * halfWidth + nP.X;
+							pp2.Y = Math.Sin(endAngle + Math.PI) * halfWidth + nP.Y;
 							rP[cnt1].P1 = cp2;
 							rP[cnt1].P2 = pp1;
 							cnt1++;
