@@ -456,28 +456,28 @@ namespace CGDrawLibrary
 			try
 			{
 				Double dx;
-				Double ax;
-				Double ay;
+				Double angle1;
+				Double angle2;
 
 				// GetArcTan(-dy, dx) is Atan2(dx, -dy), which is the angle of the segment's
 				// direction turned by +90°, i.e. its normal.
 				dx = p.X - pm.X;
-				ax = Geometry.GetArcTan(
+				angle1 = Geometry.GetArcTan(
 					-p.Y + pm.Y,
 					dx);
 
 				dx = pp.X - p.X;
-				ay = Geometry.GetArcTan(
+				angle2 = Geometry.GetArcTan(
 					-pp.Y + p.Y,
 					dx);
 
 				// Adding the unit normals of the two segments gives the bisector of the join, and
 				// its angle is returned. If the segments turn straight back the sum is (0,0), and
 				// Atan2 then gives 0.
-				double cx = Math.Cos(ax);
-				double cy = Math.Sin(ax);
-				double kx = Math.Cos(ay);
-				double ky = Math.Sin(ay);
+				double cx = Math.Cos(angle1);
+				double cy = Math.Sin(angle1);
+				double kx = Math.Cos(angle2);
+				double ky = Math.Sin(angle2);
 				double qx = cx + kx;
 				double qy = cy + ky;
 				r = Geometry.GetArcTan(qx, qy);
@@ -2077,25 +2077,22 @@ namespace CGDrawLibrary
 			subL = new LineD();
 			int num = isFront.Length;
 
-			bool vf = isFront[0];
+			bool mainIsFront = isFront[0];
 			if (num < 2)
 			{
 				return ok;
 			}
 
-			bool o = false;
 			for (int i = 1; i < num; i++)
 			{
-				if (isFront[i] != vf)
+				if (isFront[i] != mainIsFront)
 				{
 					subL = lines[index[i]];
 					subP = ps[i];
-					o = true;
+					ok = true;
 					break;
 				}
 			}
-
-			ok = o;
 
 			return ok;
 		}
@@ -3415,10 +3412,10 @@ namespace CGDrawLibrary
 			LineD wkLd2 = new LineD();
 			LineD wkLe = new LineD();
 			LineD wkLg = new LineD();
-			// ok is false only on the first pass. It becomes true once one segment has been stored
-			// in wkLd/wkLd2/wkLg2, so joins are built only between a segment and the one before
-			// it.
-			bool ok = false;
+			// hasPrevious is false only on the first pass. It becomes true once one segment has
+			// been stored in wkLd/wkLd2/wkLg2, so joins are built only between a segment and the
+			// one before it.
+			bool hasPrevious = false;
 
 			resPoly = new List<List<PointD>>();
 			resPoly.Capacity = 100;
@@ -3502,7 +3499,7 @@ namespace CGDrawLibrary
 				poly.Add(wkLg.P1);
 
 				//マイター計算
-				if (ok)
+				if (hasPrevious)
 				{
 					// bP is taken between the previous segment's start and this segment's end. The
 					// offset side whose end midpoint lies farther from bP is the outer side of the
@@ -3610,7 +3607,7 @@ namespace CGDrawLibrary
 				wkLd = wkLc;
 				wkLd2 = wkLe;
 				wkLg2 = wkLg;
-				ok = true;
+				hasPrevious = true;
 			}
 
 			// Always reports success once at least two points are given; the result may hold only
@@ -3694,16 +3691,16 @@ namespace CGDrawLibrary
 			{
 				LineD line = new LineD(pps[0], pps[1], 1.0d);
 				LineD[] lines = new LineD[4];
-				PointD[] plus = CGCulc.GetRectPoints(
+				PointD[] corners = CGCulc.GetRectPoints(
 					new PointD(rect.X, rect.Y),
 					new PointD(rect.Right, rect.Bottom));
-				List<PointD> ppp = new List<PointD>();
-				ppp.AddRange(plus);
-				ppp.Add(plus[0]);
+				List<PointD> cornerLoop = new List<PointD>();
+				cornerLoop.AddRange(corners);
+				cornerLoop.Add(corners[0]);
 
 				for (int i = 0; i < 4; i++)
 				{
-					lines[i] = new LineD(ppp[i], ppp[i + 1], 1.0d);
+					lines[i] = new LineD(cornerLoop[i], cornerLoop[i + 1], 1.0d);
 				}
 
 				PointD[] p;
