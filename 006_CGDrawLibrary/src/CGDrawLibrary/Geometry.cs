@@ -953,8 +953,8 @@ namespace CGDrawLibrary
 			PointD3D baseP, PointD3D directionP,
 			double time, double length)
 		{
-			// The 3D overload passes through PointD casts. The result relies on those conversions
-			// carrying Z through unchanged.
+			// The 3D overload passes through PointD casts, which drop Z, so the result's Z is
+			// always 0.
 			PointD r = (PointD)baseP;
 
 			try
