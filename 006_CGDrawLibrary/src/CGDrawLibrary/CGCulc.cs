@@ -39,8 +39,8 @@ namespace CGDrawLibrary {
             }
             // For example, RoundValue(7.3, 0.5) gives 7.3/0.5 = 14.6, which rounds to 15, so 7.5.
             // Midpoints round away from zero, so 0.25 with step 0.5 becomes 0.5.
-            double a = Math.Round(value / delta, MidpointRounding.AwayFromZero);
-            return delta * a;
+            double steps = Math.Round(value / delta, MidpointRounding.AwayFromZero);
+            return delta * steps;
         }
 
         /// <summary>
@@ -73,8 +73,8 @@ namespace CGDrawLibrary {
         public static double GetDeltaRoundValue(double value) {
             // The remainder lies in [-0.5, 0.5]: 2.3 gives 0.3, and 2.5 gives -0.5 because the
             // midpoint rounds up to 3.
-            double a = Math.Round(value, MidpointRounding.AwayFromZero);
-            return (value - a);
+            double rounded = Math.Round(value, MidpointRounding.AwayFromZero);
+            return (value - rounded);
         }
 
         /// <summary>
@@ -631,8 +631,8 @@ namespace CGDrawLibrary {
         public static bool IsPresentImage(Image img) {
             // The native GDI+ handle is zero once the image has been disposed, which lets a
             // disposed Image be told apart without catching exceptions.
-            IntPtr sppi = (IntPtr)NativeImageF.GetValue(img);
-            if (sppi == IntPtr.Zero) {
+            IntPtr nativeImage = (IntPtr)NativeImageF.GetValue(img);
+            if (nativeImage == IntPtr.Zero) {
                 return false;
             }
             return true;

@@ -582,13 +582,13 @@ namespace CGDrawLibrary
             // The move delta is the target minus the current midpoint, so the midpoint lands
             // exactly on p.
             PointD pMe = Geometry.GetMiddleP(this.p1, this.p2);
-            PointD prid = p;
+            PointD delta = p;
 
             // 移動先の座標から、中心座標を引いて移動量を求める
-            prid.X = prid.X - pMe.X;
-            prid.Y = prid.Y - pMe.Y;
+            delta.X = delta.X - pMe.X;
+            delta.Y = delta.Y - pMe.Y;
 
-            MoveByDeltaPoint(prid);
+            MoveByDeltaPoint(delta);
         }
 
 
