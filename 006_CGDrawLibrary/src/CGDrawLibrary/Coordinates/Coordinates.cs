@@ -356,15 +356,15 @@ namespace CGDrawLibrary.Coordinates
 
         public override PointD3D Convert(PointD3D p)
         {
-            PointD ppp = new PointD(p.X - myO.X, p.Y - myO.Y);
+            PointD rel = new PointD(p.X - myO.X, p.Y - myO.Y);
             // The point is rotated about Origin in the XY plane. Y*sin + X*cos is the rotation
             // direction used here, and ConvertBack applies the same formula with -angle.
-            return new PointD3D(ppp.Y * mySin + ppp.X * myCos + myO.X, ppp.Y * myCos - ppp.X * mySin + myO.Y, p.Z);
+            return new PointD3D(rel.Y * mySin + rel.X * myCos + myO.X, rel.Y * myCos - rel.X * mySin + myO.Y, p.Z);
         }
         public override PointD3D ConvertBack(PointD3D pdash)
         {
-            PointD ppp = new PointD(pdash.X - myO.X, pdash.Y - myO.Y);
-            return new PointD3D(ppp.Y * mySinDash + ppp.X * myCosDash + myO.X, ppp.Y * myCosDash - ppp.X * mySinDash + myO.Y, pdash.Z);
+            PointD rel = new PointD(pdash.X - myO.X, pdash.Y - myO.Y);
+            return new PointD3D(rel.Y * mySinDash + rel.X * myCosDash + myO.X, rel.Y * myCosDash - rel.X * mySinDash + myO.Y, pdash.Z);
         }
     }
     public class CoorRotate3D_Angle : BaseCoorConverter
@@ -414,24 +414,24 @@ namespace CGDrawLibrary.Coordinates
         public override PointD3D Convert(PointD3D p)
         {
             //平行移動
-            PointD3D ppp = new PointD3D(p.X - myO.X, p.Y - myO.Y, p.Z - myO.Z);
+            PointD3D rel = new PointD3D(p.X - myO.X, p.Y - myO.Y, p.Z - myO.Z);
             double v=0;
             //z軸回転
-            v = ppp.X; //一時抹消していないとダメ
+            v = rel.X; //一時抹消していないとダメ
             // This pair mixes X and Z, although the comment says Z-axis rotation. ConvertBack
             // undoes the same pair with the negated angle.
-            ppp.X = ppp.Z * mySinG + v * myCosG;
-            ppp.Z = ppp.Z * myCosG - v * mySinG;
+            rel.X = rel.Z * mySinG + v * myCosG;
+            rel.Z = rel.Z * myCosG - v * mySinG;
             //y軸回転
-            v = ppp.Y; //一時抹消していないとダメ
-            ppp.Y = ppp.Z * mySinB + v * myCosB;
-            ppp.Z = ppp.Z * myCosB - v * mySinB;
+            v = rel.Y; //一時抹消していないとダメ
+            rel.Y = rel.Z * mySinB + v * myCosB;
+            rel.Z = rel.Z * myCosB - v * mySinB;
             //x軸回転
-            v = ppp.X; //一時抹消していないとダメ
-            ppp.X = ppp.Y * mySinA + v * myCosA;
-            ppp.Y = ppp.Y * myCosA - v * mySinA;
+            v = rel.X; //一時抹消していないとダメ
+            rel.X = rel.Y * mySinA + v * myCosA;
+            rel.Y = rel.Y * myCosA - v * mySinA;
             //逐次平行移動
-            return new PointD3D(ppp.X + myO.X, ppp.Y + myO.Y, ppp.Z + myO.Z);
+            return new PointD3D(rel.X + myO.X, rel.Y + myO.Y, rel.Z + myO.Z);
         }
         /// <summary>
         /// The steps run in reverse order, X, Y, then Z, each with negated angles. That reversal is
@@ -440,25 +440,25 @@ namespace CGDrawLibrary.Coordinates
         public override PointD3D ConvertBack(PointD3D pdash)
         {
             //平行移動
-            PointD3D ppp = new PointD3D(pdash.X - myO.X, pdash.Y - myO.Y, pdash.Z - myO.Z);
+            PointD3D rel = new PointD3D(pdash.X - myO.X, pdash.Y - myO.Y, pdash.Z - myO.Z);
             double v=0;
             //x軸回転
-            v = ppp.X; //一時抹消していないとダメ
-            ppp.X = ppp.Y * mySinADash + v * myCosADash;
-            ppp.Y = ppp.Y * myCosADash - v * mySinADash;
+            v = rel.X; //一時抹消していないとダメ
+            rel.X = rel.Y * mySinADash + v * myCosADash;
+            rel.Y = rel.Y * myCosADash - v * mySinADash;
 
             //y軸回転
-            v = ppp.Y; //一時抹消していないとダメ
-            ppp.Y = ppp.Z * mySinBDash + v * myCosBDash;
-            ppp.Z = ppp.Z * myCosBDash - v * mySinBDash;
+            v = rel.Y; //一時抹消していないとダメ
+            rel.Y = rel.Z * mySinBDash + v * myCosBDash;
+            rel.Z = rel.Z * myCosBDash - v * mySinBDash;
 
             //z軸回転
-            v = ppp.X; //一時抹消していないとダメ
-            ppp.X = ppp.Z * mySinGDash + v * myCosGDash;
-            ppp.Z = ppp.Z * myCosGDash - v * mySinGDash;
+            v = rel.X; //一時抹消していないとダメ
+            rel.X = rel.Z * mySinGDash + v * myCosGDash;
+            rel.Z = rel.Z * myCosGDash - v * mySinGDash;
 
             //逐次平行移動
-            return new PointD3D(ppp.X + myO.X, ppp.Y + myO.Y,ppp.Z+myO.Z);
+            return new PointD3D(rel.X + myO.X, rel.Y + myO.Y,rel.Z+myO.Z);
         }
     }
 
