@@ -33,9 +33,8 @@ namespace MemoCommonUpdater
 
             if(checker.IsConnectedToInternet())
             {
-                decimal v = MyWcfService.GetLatestUpdateVersion(_appID);
                 // _version is the lower bound for the check in BeginUploadButton_Click.
-                _version = v.ToDecimal();
+                _version = MyWcfService.GetLatestUpdateVersion(_appID);
 
                 CurrentVersionLabel.Text = string.Format("現在のバージョン：{0}", _version);
 
@@ -86,9 +85,7 @@ namespace MemoCommonUpdater
                 // Japanese text survives the round trip.
                 using (StreamReader sr = new StreamReader(filePath, System.Text.Encoding.GetEncoding("UTF-8")))
                 {
-                    string strReadLastLine = sr.ReadToEnd();
-
-                    this.NotifyHTML.Text = strReadLastLine;
+                    this.NotifyHTML.Text = sr.ReadToEnd();
                 }
             }
             catch
