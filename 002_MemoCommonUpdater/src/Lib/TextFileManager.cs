@@ -67,12 +67,12 @@ namespace MemoCommonUpdater.Lib {
     private bool writeFile() {
       // テキストファイルを開く
       try {
-        StreamWriter sr = new System.IO.StreamWriter(_fileName, false, System.Text.Encoding.Default);
+        StreamWriter sw = new System.IO.StreamWriter(_fileName, false, System.Text.Encoding.Default);
         foreach (String line in _fileRows) {
-          sr.WriteLine(line);
+          sw.WriteLine(line);
         }
-        sr.Close();
-        sr = null;
+        sw.Close();
+        sw = null;
       } catch (Exception ex) {
         // Errors are shown and reported as false, so the catch in WriteFile is never reached from
         // here.
@@ -119,14 +119,14 @@ namespace MemoCommonUpdater.Lib {
       // True returns the edited in-memory lines, each ending in a newline; false rereads the file
       // on disk and ignores unsaved edits.
       if (editingFile == true) {
-        StringBuilder string1 = new StringBuilder("");
+        StringBuilder sb = new StringBuilder("");
         foreach (string s in _fileRows) {
-          string1.Append(s);
+          sb.Append(s);
           // 改行を追加する
-          string1.Append(Environment.NewLine);
+          sb.Append(Environment.NewLine);
         }
-        fileAll = string1.ToString();
-        string1 = null;
+        fileAll = sb.ToString();
+        sb = null;
       } else {
         try {
           string contents;
