@@ -107,8 +107,8 @@ namespace MemoCommonUpdater.Lib
                 }
 
                 // 幅を指定した幅、高さを変更量に比例したものにする。
-                decimal scale = (decimal)width / (decimal)ow;
-                int height = (int)((decimal)oh * scale);
+                decimal scale = (decimal)width / ow;
+                int height = (int)(oh * scale);
 
                 // リサイズしたBitmapの作成
                 Bitmap bmpRet = new Bitmap(bmpOrg, width, height);
@@ -423,8 +423,8 @@ namespace MemoCommonUpdater.Lib
         /// </summary>
         internal static Size GetViewImageSize(Image img, Size sz, out double mag)
         {
-            float widthFit = (float)sz.Width;
-            float heightFit = (float)sz.Height;
+            float widthFit = sz.Width;
+            float heightFit = sz.Height;
 
             if (img == null)
             {
@@ -433,19 +433,19 @@ namespace MemoCommonUpdater.Lib
             }
             else
             {
-                Size sz1 = img.Size;
-                float widthScale = widthFit / (float)sz1.Width;
-                float heightScale = heightFit / (float)sz1.Height;
+                Size imgSize = img.Size;
+                float widthScale = widthFit / imgSize.Width;
+                float heightScale = heightFit / imgSize.Height;
 
                 float magnify = widthScale;
-                if ((float)sz1.Height * widthScale > heightFit)
+                if (imgSize.Height * widthScale > heightFit)
                 {
                     magnify = heightScale;
                 }
                 mag = magnify;
 
-                widthFit = (float)sz1.Width * magnify;
-                heightFit = (float)sz1.Height * magnify;
+                widthFit = imgSize.Width * magnify;
+                heightFit = imgSize.Height * magnify;
                 return new Size((int)widthFit, (int)heightFit);
 
             }
@@ -460,9 +460,9 @@ namespace MemoCommonUpdater.Lib
             int orgWidth = bmp.Width;           //  元画像の幅
             int orgHeight = bmp.Height;         //  元画像の高さ
 
-            scale = (decimal)width / (decimal)orgWidth;
+            scale = (decimal)width / orgWidth;
 
-            int height = (int)((decimal)orgHeight * scale);
+            int height = (int)(orgHeight * scale);
 
             Bitmap mail_bmp = new Bitmap(width, height);
 
