@@ -158,15 +158,14 @@ namespace MemoCommonUpdater.Lib
                 // method returns.
                 if (item.Id == 0x112)
                 {
-                    PropertyItem prop = item;
-                    if (prop != null)
+                    if (item != null)
                     {
                         RotateFlipType type = RotateFlipType.RotateNoneFlipNone;
 
                         // The first two bytes of the orientation value are read with BitConverter,
                         // so they are taken in machine byte order, and a value outside 1 to 8
                         // leaves the image unturned.
-                        switch ((ExifOrientation)BitConverter.ToUInt16(prop.Value, 0))
+                        switch ((ExifOrientation)BitConverter.ToUInt16(item.Value, 0))
                         {
                             case ExifOrientation.TopLeft:
                                 break;
@@ -202,8 +201,8 @@ namespace MemoCommonUpdater.Lib
                         bmp.RotateFlip(type);
                         // Resetting the tag to 1 (TopLeft) after turning the pixels keeps a viewer
                         // from applying the same turn a second time.
-                        prop.Value = BitConverter.GetBytes((ushort)1);
-                        bmp.SetPropertyItem(prop);
+                        item.Value = BitConverter.GetBytes((ushort)ExifOrientation.TopLeft);
+                        bmp.SetPropertyItem(item);
                     }
                     return;
                 }
@@ -225,8 +224,7 @@ namespace MemoCommonUpdater.Lib
                 // unchanged.
                 if (item.Id == 0x112)
                 {
-                    PropertyItem prop = item;
-                    if (prop != null)
+                    if (item != null)
                     {
                         ExifOrientation exifAngle = ExifOrientation.TopLeft;
 
