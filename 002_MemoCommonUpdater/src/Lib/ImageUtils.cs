@@ -242,8 +242,8 @@ namespace MemoCommonUpdater.Lib
                             exifAngle = ExifOrientation.LeftBottom;
                         }
 
-                        prop.Value = BitConverter.GetBytes((ushort)exifAngle);
-                        bmp.SetPropertyItem(prop);
+                        item.Value = BitConverter.GetBytes((ushort)exifAngle);
+                        bmp.SetPropertyItem(item);
                     }
                     return;
                 }
@@ -477,18 +477,18 @@ namespace MemoCommonUpdater.Lib
         }
 
         /// <summary>
-        /// Every property item of bmp1, including orientation, is copied onto bmp2 and replaces any
+        /// Every property item of srcBmp, including orientation, is copied onto dstBmp and replaces any
         /// item with the same id.
         /// </summary>
-        private static void copyExifData(ref Bitmap bmp1, ref Bitmap bmp2)
+        private static void copyExifData(ref Bitmap srcBmp, ref Bitmap dstBmp)
         {
-            for (int i = 0; i < bmp1.PropertyItems.Length; i++)
+            for (int i = 0; i < srcBmp.PropertyItems.Length; i++)
             {
-                PropertyItem item = bmp1.PropertyItems[i];
+                PropertyItem item = srcBmp.PropertyItems[i];
 
                 if (item != null)
                 {
-                    bmp2.SetPropertyItem(item);
+                    dstBmp.SetPropertyItem(item);
                 }
             }
         }
