@@ -110,7 +110,6 @@ namespace MemoCommonUpdater.Lib {
     internal static bool RenameFile(string path, string newFileName, bool showErrorMessage) {
       string FullPath = System.IO.Path.GetFullPath(path);
       string Dir = System.IO.Path.GetDirectoryName(FullPath);
-      string FileName = System.IO.Path.GetFileName(FullPath);
       try {
         // The new name is joined to the source folder, so this renames in place; if the target
         // name already exists, Move throws and false is returned.
@@ -141,9 +140,7 @@ namespace MemoCommonUpdater.Lib {
             return false;
           }
         }
-        string FileName = Path.GetFileName(destination);
-        // The destination's own folder is created; a folder whose name contains the file name
-        // keeps it.
+        // The destination's own folder is created.
         ConfirmDirctory(Path.GetDirectoryName(destination));
         File.Copy(source, destination, true);
         return true;
