@@ -151,7 +151,6 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 			// dimming coefficient, sees this new value rather than the one checked above.
 			Mtxa mtxasw = getMtxaEmphasisTh(mtx, mode, ref furiMin);
 
-			IdentifyingColorModes[] modes = new IdentifyingColorModes[1] { mode };
 			int h = mtx.Length[0];
 			int w = mtx.Length[1];
 			Rectangle rect = new Rectangle(0, 0, w, h);
@@ -194,13 +193,13 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 
 			Dictionary<int, Mtxa> dic0 = Opt.GetHistogramAngle_OneChannel8(mtxasw, _DicProtractor, 128, angle, delta);
 
-			int dicKey;
-			int dicMax;
+			int minKey;
+			int maxKey;
 
 			// A negative result means no dominant line direction was found, and then no edges are
-			// searched for. dicKey and dicMax later bound the angle windows for the left and right
+			// searched for. minKey and maxKey later bound the angle windows for the left and right
 			// edges.
-			int delOpt = Opt.SearchStrongLineAngle(dic0, out dicKey,out dicMax);
+			int delOpt = Opt.SearchStrongLineAngle(dic0, out minKey,out maxKey);
 
 			if (delOpt < 0) return false;
 
@@ -269,27 +268,27 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 				furiMinR2,
 				delLineMax1, nomalFilterDist, maxWidth);
 			int keyLOut, keyROut,maxLOut, maxROut;
-			LineInfo liOutL = Opt.SearchLineInfoMax(dicL1, dicKey - foviewMin,
-				dicKey + foviewForDouble, out keyLOut, out maxLOut);
-			LineInfo liOutR = Opt.SearchLineInfoMax(dicR1, dicMax - foviewForDouble,
-				dicMax + foviewMin, out keyROut, out maxROut);
+			LineInfo liOutL = Opt.SearchLineInfoMax(dicL1, minKey - foviewMin,
+				minKey + foviewForDouble, out keyLOut, out maxLOut);
+			LineInfo liOutR = Opt.SearchLineInfoMax(dicR1, maxKey - foviewForDouble,
+				maxKey + foviewMin, out keyROut, out maxROut);
 
 			// If the two edges are closer than minWidth, the angle windows are widened by 1 and
 			// then by 2 degrees. After the third attempt the last result is kept whatever the
 			// width.
 			if (Math.Abs(maxLOut - maxROut) < minWidth)
 			{
-				liOutL = Opt.SearchLineInfoMax(dicL1, dicKey - foviewMin - 1,
-				dicKey + foviewForDouble, out keyLOut, out maxLOut);
-				liOutR = Opt.SearchLineInfoMax(dicR1, dicMax - foviewForDouble,
-					dicMax + foviewMin + 1, out keyROut, out maxROut);
+				liOutL = Opt.SearchLineInfoMax(dicL1, minKey - foviewMin - 1,
+				minKey + foviewForDouble, out keyLOut, out maxLOut);
+				liOutR = Opt.SearchLineInfoMax(dicR1, maxKey - foviewForDouble,
+					maxKey + foviewMin + 1, out keyROut, out maxROut);
 			}
 			if (Math.Abs(maxLOut - maxROut) < minWidth)
 			{
-				liOutL = Opt.SearchLineInfoMax(dicL1, dicKey - foviewMin - 2,
-					dicKey + foviewForDouble, out keyLOut, out maxLOut);
-				liOutR = Opt.SearchLineInfoMax(dicR1, dicMax - foviewForDouble,
-					dicMax + foviewMin + 2, out keyROut, out maxROut);
+				liOutL = Opt.SearchLineInfoMax(dicL1, minKey - foviewMin - 2,
+					minKey + foviewForDouble, out keyLOut, out maxLOut);
+				liOutR = Opt.SearchLineInfoMax(dicR1, maxKey - foviewForDouble,
+					maxKey + foviewMin + 2, out keyROut, out maxROut);
 			}
 
 			// The method fails only when both edges are missing. With one edge missing, the
@@ -361,7 +360,7 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 				if (Math.Min(subL1, subL2) > 10)
 				{
 
-					double ldist = liL.GetL(); ;
+					double ldist = liL.GetL();
 
 					// The length is capped at 50, so a long line is rated on at most 50 pixels.
 					// Lines shorter than minLineX2 keep a ratio of 0 and are ignored.
@@ -392,7 +391,7 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 					if (Math.Min(subR1, subR2) > 10)
 					{
 
-						double distR = liR.GetL(); ;
+						double distR = liR.GetL();
 						if (distR > 50) distR = 50;
 
 						if (distR >= minLineX2)
@@ -432,7 +431,6 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 					Geometry.GetIntersectionOfLineFunctions(lineDL, lineBar2, out PointD pointDRBar2))
 				{
 					intersectionLeft = pointDRL.X;
-					double ld1 = pointDRL.Y;
 					lp1 = Geometry.GetExtendedPoint(pointDRL, pointDRBar2, 0, exp1R);
 					bxp1 = Geometry.GetExtendedPoint(pointDRL, pointDRBar2, 0, exp2R);
 					lp2 = Geometry.GetExtendedPoint(pointDRL, pointDRBar2, 0, exp1L);
@@ -450,7 +448,6 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 					Geometry.GetIntersectionOfLineFunctions(lineDR, lineBar2, out PointD pointDLBar2))
 				{
 					intersectionRight = pointDLL.X;
-					double ld2 = pointDLL.Y;
 
 					bp1 = Geometry.GetExtendedPoint(pointDLL, pointDLBar2, 0, exp1R);
 					bxbp1 = Geometry.GetExtendedPoint(pointDLL, pointDLBar2, 0, exp2R);
@@ -523,7 +520,7 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 					// band, lineDL2 becomes the new top border. Intersections above y 0 are
 					// clamped to the frame corners. A cpl3 of 0 makes the ratio NaN or infinite,
 					// so the border is not changed.
-					if ((double)cpl2 / (double)cpl3 < 0.2)
+					if ((double)cpl2 / cpl3 < 0.2)
 					{
 						if (Geometry.GetIntersectionOfLineFunctions(lineDL2, bounds[3], out PointD ls3)
 							&& Geometry.GetIntersectionOfLineFunctions(lineDL2, bounds[1], out PointD ls4))
@@ -580,7 +577,6 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 					Geometry.GetIntersectionOfLineFunctions(lineDL, lineBar1, out PointD pointDRBar1))
 				{
 					intersectionLeft = pointDRL.X;
-					double ld1 = pointDRL.Y;
 					lp1 = Geometry.GetExtendedPoint(pointDRL, pointDRBar1, 0, exp1R);
 					bxp1 = Geometry.GetExtendedPoint(pointDRL, pointDRBar1, 0, exp2R);
 					lp2 = Geometry.GetExtendedPoint(pointDRL, pointDRBar1, 0, exp1L);
@@ -598,7 +594,6 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 					Geometry.GetIntersectionOfLineFunctions(lineDR, lineBar1, out PointD pointDLBar1))
 				{
 					intersectionRight = pointDLL.X;
-					double ld2 = pointDLL.Y;
 
 					bp1 = Geometry.GetExtendedPoint(pointDLL, pointDLBar1, 0, exp1R);
 					bxbp1 = Geometry.GetExtendedPoint(pointDLL, pointDLBar1, 0, exp2R);
@@ -666,7 +661,7 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 					int cpl3 = Opt.CountPixcelOneChannel(mtxasw, mtxa2, 128);
 					// This is the same test as for the top bar, but lineDR2 replaces the bottom
 					// border and points below the frame are clamped to its lower corners.
-					if ((double)cpl2 / (double)cpl3 < 0.2)
+					if ((double)cpl2 / cpl3 < 0.2)
 					{
 						if (Geometry.GetIntersectionOfLineFunctions(lineDR2, bounds[3], out PointD ls3)
 							&& Geometry.GetIntersectionOfLineFunctions(lineDR2, bounds[1], out PointD ls4))
@@ -808,8 +803,6 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 
 			}
 
-			int ss = pointDs.Count;
-
 			sidesOut = -1;
 			for (int i = 2; i < 4; i++)
 			{
@@ -859,11 +852,10 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 				}
 			}
 
-			// Dimming brightens the image more when the threshold is low. For example, with rus 0
-			// the coefficient is 128 / (128 / 1.55) = 1.55, and with rus 127 it is about 0.778.
+			// Dimming brightens the image more when the threshold is low. For example, with furiMin 0
+			// the coefficient is 128 / (128 / 1.55) = 1.55, and with furiMin 127 it is about 0.778.
 			// Integer division happens before the division by 1.55.
-			byte rus = furiMin;
-			double coef1 = 128.0 / ((rus + 128) / 1.55);
+			double coef1 = 128.0 / ((furiMin + 128) / 1.55);
 			var mtxaout2 = Opt.Mtxa3ChannelDimming(mtx2, coef1);
 			resBmp = Opt.MtxaToBitMap(mtxaout2);
 			var mtxaave2 = Opt.MtxaAverageRgb24(mtxaout2, DxyForAverage);
@@ -942,8 +934,7 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 			}
 			else
 			{
-				byte rt = thvalue;
-				double coef = 128.0 / ((rt + 128) / 1.55);
+				double coef = 128.0 / ((thvalue + 128) / 1.55);
 
 				var mtxaout2 = Opt.Mtxa3ChannelDimming(mtx2, coef);
 
@@ -1094,8 +1085,6 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 
 			}
 
-			int ss = pointDs.Count;
-
 			sidesOut = -1;
 			for (int i = 2; i < 4; i++)
 			{
@@ -1214,21 +1203,16 @@ namespace Teldalia.TrafficLane.RateOfExfoliation
 
 				if (thvalue > 0 && thvalue < 255) break;
 			}
-			double upper = 255d / info.MaxCount;
-			var ss = info;
-
-			var th1 = thvalue;
 			// The upper dimming bound is a fraction of the histogram spread. For example, with
 			// MinValue 20 and MaxValue 240 it is 220 / 2.2 = 100 for white and 220 / 2.5 = 88 for
 			// yellow.
-			var th2 = (byte)((ss.MaxValue - ss.MinValue) / 2.2);
+			var th2 = (byte)((info.MaxValue - info.MinValue) / 2.2);
 			if (mode == IdentifyingColorModes.Yellow)
 			{
-				th2 = (byte)((ss.MaxValue - ss.MinValue) / 2.5);
+				th2 = (byte)((info.MaxValue - info.MinValue) / 2.5);
 			}
 
-			var mtxaout21 = Opt.Mtxa3ChannelDimming(swmtx, th1, th2);
-			return mtxaout21;
+			return Opt.Mtxa3ChannelDimming(swmtx, thvalue, th2);
 
 		}
 
