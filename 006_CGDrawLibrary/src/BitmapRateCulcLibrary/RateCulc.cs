@@ -72,7 +72,7 @@ namespace BitmapRateCulcLibrary
         ////-----------
 
 
-        private double _MimInArea = -1;
+        private double _MinInArea = -1;
         private double _MaxInArea = -1;
         private double _MaxVInArea = -1;
 
@@ -179,7 +179,7 @@ namespace BitmapRateCulcLibrary
 					if (IsYellow)
 					{
 					    ////-----------
-						_MimInArea = -1;
+						_MinInArea = -1;
 						_MaxInArea = -1;
 						_MaxVInArea = 0;
 					    poly = getPolyDataForScan( points );
@@ -187,7 +187,7 @@ namespace BitmapRateCulcLibrary
 					    _CulcState = EnCulcState.CheckArea_Yellow;
 					    _Poly.Scan( 0,_Bmp.Width - 1, 0 , _Bmp.Height - 1 );
 
-						double fWidth = _MaxInArea - _MimInArea;
+						double fWidth = _MaxInArea - _MinInArea;
 						if (fWidth > 0)
 						{
 							// A range of 98 gives 2.5; a range of 49 would give 5 and is capped at
@@ -218,8 +218,8 @@ namespace BitmapRateCulcLibrary
 					
 					bool bIsLeft = false;
 					bool bLMin = false; //LeftMin
-					double xlMinLevel = 0; //LeftMin
-					double xlMinLevel2 = 0; //LeftMin
+					double minBandLevel = 0;
+					double minBandRoadLevel = 0;
 					if (IsYellow)
 					{
 						_CulcState = EnCulcState.BaseTotal_Yellow;
@@ -243,7 +243,7 @@ namespace BitmapRateCulcLibrary
 						_Poly.ScanData = poly;
 						_Poly.Scan(0, _Bmp.Width - 1, 0, _Bmp.Height - 1);
 
-						double lv = getAvergeLevel();
+						double lv = getAverageLevel();
 
 						bIsLeft = polys[pi].IsLeft;
 						if (lv > -1)
@@ -252,18 +252,18 @@ namespace BitmapRateCulcLibrary
 
 							if (bFirst)
 							{
-								xlMinLevel = lv;
-								xlMinLevel2 = rv;
+								minBandLevel = lv;
+								minBandRoadLevel = rv;
 								bLMin = bIsLeft;
 								bFirst = false;
 							}
 							else
 							{
-								if (xlMinLevel > lv)
+								if (minBandLevel > lv)
 								{
 									bLMin = bIsLeft;
-									xlMinLevel = lv;
-									xlMinLevel2 = rv;
+									minBandLevel = lv;
+									minBandRoadLevel = rv;
 								}
 							}
 
@@ -290,13 +290,13 @@ namespace BitmapRateCulcLibrary
 					}
 					_Poly.Scan(0, _Bmp.Width - 1, 0, _Bmp.Height - 1);
 
-					_Min = xlMinLevel2;
+					_Min = minBandRoadLevel;
  
 					if (IsYellow)
 					{
 						// Brightest level above 1.25 times the road level that holds more than
 						// RateSignificantArea of the marking's pixels, or 255 if none does.
-						_Max = getMaxLineLevel(xlMinLevel2 * 1.25, RateSignificantArea);
+						_Max = getMaxLineLevel(minBandRoadLevel * 1.25, RateSignificantArea);
 						if (bIsMaxVLow)
 						{
 							if (_Max < 224) { _Max = 224; }
@@ -304,7 +304,7 @@ namespace BitmapRateCulcLibrary
 					}
 					else
 					{
-						_Max = getMaxLineLevel(xlMinLevel2 * 1.25, RateSignificantArea);
+						_Max = getMaxLineLevel(minBandRoadLevel * 1.25, RateSignificantArea);
 					}
 
 					// Keeps a span of at least 50 between _Min and _Max when _Max is below 112.
@@ -356,7 +356,7 @@ namespace BitmapRateCulcLibrary
             if (_PxCountAll < 1) { return _Rate; }
 
 
-            _Rate = (double)_PxCountObject / (double)_PxCountAll;
+            _Rate = (double)_PxCountObject / _PxCountAll;
 
             return _Rate;
         }
@@ -475,7 +475,7 @@ namespace BitmapRateCulcLibrary
         {
             double ret = 255;
             // Pixel count a bin must exceed; for example 10000 pixels at 0.0005 need more than 5.
-            int significantPxCount = Convert.ToInt32((double)_PxCountAll * exAreaRatio);
+            int significantPxCount = Convert.ToInt32(_PxCountAll * exAreaRatio);
             int si = Convert.ToInt32(minLev) - 1;
 
             // Scans down from 255 and stops at minLev, returning the first bin above the
@@ -494,7 +494,7 @@ namespace BitmapRateCulcLibrary
         private double getMinLineLevel(double maxLev, double exAreaRatio)
         {
             double ret = 0;
-            int significantPxCount = Convert.ToInt32((double)_PxCountAll * exAreaRatio);
+            int significantPxCount = Convert.ToInt32(_PxCountAll * exAreaRatio);
             int ei = Convert.ToInt32(maxLev) + 1;
 
             // Scans up from 0 to maxLev and returns the first bin above the threshold, or 0.
@@ -513,19 +513,19 @@ namespace BitmapRateCulcLibrary
         /// 平均輝度を取得します。
         /// </summary>
         /// <returns></returns>
-        private double getAvergeLevel()
+        private double getAverageLevel()
         {
-            double fl = 0;
-            double fp = 0; //合計
+            double levelSum = 0;
+            double pxCount = 0; //合計
             for (int i = 0; i < 256; i++)
             {
-                fp += (double)_Histogram[i] ;
-                fl += (double)(_Histogram[i] * i);
+                pxCount += _Histogram[i] ;
+                levelSum += _Histogram[i] * i;
             }
             // Returns -1 for an empty histogram; the caller then skips that band.
-            if (fp < 1) { return -1; }
+            if (pxCount < 1) { return -1; }
 
-            return fl / fp;
+            return levelSum / pxCount;
         }
 
         /// <summary>
@@ -536,22 +536,22 @@ namespace BitmapRateCulcLibrary
         /// <returns></returns>
         private double getRoadLevel(double avl)
         {
-            double fl = 0;
+            double roadLevel = 0;
 
-            int i0 = 0;
+            int maxCount = 0;
             int ei = Convert.ToInt32(avl);
             // Only bins below the average are searched; ties keep the lowest level, and an empty
             // range gives 0.
             for (int i = 0; i < ei; i++)
             {
-                if( i0 < _Histogram[i] )
+                if( maxCount < _Histogram[i] )
                 { 
-                    i0 = _Histogram[i] ;
-                    fl = i ;
+                    maxCount = _Histogram[i] ;
+                    roadLevel = i ;
                 }
             }
 
-            return fl;
+            return roadLevel;
         }
 
         //---------------------------------
@@ -667,14 +667,14 @@ namespace BitmapRateCulcLibrary
 
                         // Yellow path subtracts r / YellowDK from g and b and keeps the larger,
                         // floored at 0; for example r 200 gives sa 175.
-                        int sa = Convert.ToInt32((double)r / YellowDK);
+                        int sa = Convert.ToInt32(r / YellowDK);
                         g -= sa; b -= sa;
 
                         int lm = b;
                         if (lm < g) { lm = g; }
                         if (lm < 0) { lm = 0; }
 
-                        if (_MimInArea < 0 || _MimInArea > lm) { _MimInArea = lm; }
+                        if (_MinInArea < 0 || _MinInArea > lm) { _MinInArea = lm; }
                         if (_MaxInArea < lm) { _MaxInArea = lm; }
 
                     }
@@ -692,7 +692,7 @@ namespace BitmapRateCulcLibrary
                         int g = Marshal.ReadByte(_BmpPtr2, ppPos + 1);
                         int b = Marshal.ReadByte(_BmpPtr2, ppPos + 2);
 
-                        int sa = Convert.ToInt32((double)r / YellowDK);
+                        int sa = Convert.ToInt32(r / YellowDK);
                         g -= sa; b -= sa;
 
                         int lm = b;
@@ -700,9 +700,9 @@ namespace BitmapRateCulcLibrary
                         if (lm < 0) { lm = 0; }
 
                         // Stretches lm so the marking's own range spans about 245 bins, offset by
-                        // 10 and clamped to a valid histogram index; for example _MimInArea 20,
+                        // 10 and clamped to a valid histogram index; for example _MinInArea 20,
                         // _FkInArea 2.5 and lm 60 give 125.
-                        int sc = Convert.ToInt32((lm - _MimInArea + 10) * _FkInArea);
+                        int sc = Convert.ToInt32((lm - _MinInArea + 10) * _FkInArea);
                         if (sc < 0) { sc = 0; }
                         if (sc > 255) { sc = 255; }
 
@@ -723,14 +723,14 @@ namespace BitmapRateCulcLibrary
                         int g = Marshal.ReadByte(_BmpPtr, ppPos + 1);
                         int b = Marshal.ReadByte(_BmpPtr, ppPos + 2);
 
-                        int sa = Convert.ToInt32((double)r / YellowDK);
+                        int sa = Convert.ToInt32(r / YellowDK);
                         g -= sa; b -= sa;
 
                         int lm = b;
                         if (lm < g) { lm = g; }
                         if (lm < 0) { lm = 0; }
 
-                        double sc = (lm - _MimInArea + 10) * _FkInArea;
+                        double sc = (lm - _MinInArea + 10) * _FkInArea;
                         if (sc < 0) { sc = 0; }
                         if (sc > 255) { sc = 255; }
 
