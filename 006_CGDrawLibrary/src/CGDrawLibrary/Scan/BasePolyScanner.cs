@@ -117,8 +117,6 @@ namespace CGDrawLibrary.Scan
             int i = 0;
             foreach (PartPolyForScan parts in ScanData.PolySet)
             {
-                toInt(parts.EndY);
-
                 prvY = -100000000;
 
                 // When the whole shape falls on one pixel row, it is scanned once with posY 1,
@@ -210,7 +208,7 @@ namespace CGDrawLibrary.Scan
             if (ChangeY == null) { ChangeY = new ChangeY_Method(changeY_Non); }
             if (ChangeX == null) { ChangeX = new ChangeX_Method(changeX_Non); }
 
-            double nextY;
+            double prvY;
             int i = 0;
 
             // With no polygons there is nothing to scan.
@@ -237,18 +235,18 @@ namespace CGDrawLibrary.Scan
                 { scanY(parts, startY, 0, minX, maxX); }
                 else
                 {
-                    nextY = 0;
-                    double prvY2 = -1;
+                    prvY = 0;
+                    double prvIntY = -1;
                     for (double y = startY; y <= endY; y++)
                     {
-                        if (prvY2 > -1 && toInt(y) - prvY2 > 1)
+                        if (prvIntY > -1 && toInt(y) - prvIntY > 1)
                         { scanY(parts, y - 0.5, 0, minX, maxX); }
 
                         scanY(parts, y, 0, minX, maxX); //毎回計算
-                        nextY = y;
-                        prvY2 = toInt(y);
+                        prvY = y;
+                        prvIntY = toInt(y);
                     }
-                    if (toInt(nextY) < toInt(endY)) { scanY(parts, endY, 0, minX, maxX); } //ラインスタックチェック
+                    if (toInt(prvY) < toInt(endY)) { scanY(parts, endY, 0, minX, maxX); } //ラインスタックチェック
                 }
                 i++;
                 if (i >= ScanData.PolySet_Count) { break; }
@@ -305,9 +303,9 @@ namespace CGDrawLibrary.Scan
         {
             // Example in Round mode: x0 0.3 and x1 2.8 give x2 2 and x3 3, so the span 0 to 2 is
             // reported, then column 3 on its own.
-            double x2 = toInt(x0 + Math.Truncate(x1 - x0)); //左
+            int x2 = toInt(x0 + Math.Truncate(x1 - x0)); //左
             int x3 = toInt(x1); //右
-            ChangeX(toInt(x0), (int)x2, _ValueForScan, _ValueForScan);
+            ChangeX(toInt(x0), x2, _ValueForScan, _ValueForScan);
 
             //余る場合は右左と独立させた方法で描画
             if (x2 < x3)
@@ -327,13 +325,12 @@ namespace CGDrawLibrary.Scan
         /// <returns></returns>
         public bool Test(double x, double y)
         {
-            bool h = false;
-            if (ScanData == null) { return h; }
+            if (ScanData == null) { return false; }
 
             double x0, x1;
 
             int i = 0;
-            if (ScanData.PolySet_Count < 1) { return h; }
+            if (ScanData.PolySet_Count < 1) { return false; }
             foreach (PartPolyForScan poly in ScanData.PolySet)
             {
                 if ((poly.StartY <= y) && (y <= poly.EndY))
@@ -360,7 +357,7 @@ namespace CGDrawLibrary.Scan
                 i++;
                 if (i >= ScanData.PolySet_Count) { break; }
             }
-            return h;
+            return false;
         }
 
 

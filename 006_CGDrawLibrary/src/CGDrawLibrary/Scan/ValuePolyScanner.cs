@@ -155,8 +155,7 @@ namespace CGDrawLibrary.Scan
                             }
                             // The returned object is the scanner's own _ValueForScan, not a copy.
                             // Later Scan or GetValue calls overwrite it.
-                            ret = _ValueForScan;
-                            return ret;
+                            return _ValueForScan;
                         }
                         
                         // Only the first Lines_Count entries are considered, whatever the list
@@ -248,7 +247,7 @@ namespace CGDrawLibrary.Scan
         {
             // b is where a span of whole-pixel length starting at x0 ends; when it falls short of
             // e, the end pixel e is sent on its own.
-            double b = toInt(x0 + Math.Truncate(x1 - x0));
+            int b = toInt(x0 + Math.Truncate(x1 - x0));
             int e = toInt(x1);
 
             foreach (SetScanXValueDG dg in _SetScanXValue)
@@ -259,7 +258,7 @@ namespace CGDrawLibrary.Scan
 
             // The X delegates must run first: ChangeX receives _ValueForScan and _ValueForScan2 as
             // the start and end values of this span.
-            ChangeX(toInt(x0),(int)b,_ValueForScan,_ValueForScan2);
+            ChangeX(toInt(x0),b,_ValueForScan,_ValueForScan2);
             if (b < e) { ChangeX(e, e, _ValueForScan, _ValueForScan2); }
 
             return;
