@@ -76,7 +76,7 @@ namespace CGDrawLibrary.Scan {
         protected void CheckBuffer(ref double[] arr, int count) {
             int blk;
             if (arr.Length <= count || (arr.Length < DefaultCapacity)) {
-                blk = (Convert.ToInt32(count / DefaultCapacity) + 1);
+                blk = (count / DefaultCapacity + 1);
                 Array.Resize(ref arr, blk * DefaultCapacity);
             }
         }
@@ -90,7 +90,7 @@ namespace CGDrawLibrary.Scan {
         protected void CheckBuffer(ref LineD[] arr, int count) {
             if (arr.Length <= count || (arr.Length < DefaultCapacity)) {
                 int i, l;
-                l = (Convert.ToInt32(count / DefaultCapacity) + 1) * DefaultCapacity;
+                l = (count / DefaultCapacity + 1) * DefaultCapacity;
                 Array.Resize(ref arr, l);
                 for (i = count - 1; i < (l); i++) {
                     arr[i] = new LineD();
@@ -103,7 +103,7 @@ namespace CGDrawLibrary.Scan {
         protected void CheckBuffer(ref PartLineForSacn[] arr, int count) {
             if (arr.Length <= count || (arr.Length < DefaultCapacity)) {
                 int i, l;
-                l = (Convert.ToInt32(count / DefaultCapacity) + 1) * DefaultCapacity;
+                l = (count / DefaultCapacity + 1) * DefaultCapacity;
                 Array.Resize(ref arr, l);
                 for (i = count - 1; i < (l); i++) {
                     arr[i] = new PartLineForSacn();
@@ -116,7 +116,7 @@ namespace CGDrawLibrary.Scan {
         protected void CheckBuffer(ref PartLinesForScan[]arr, int count) {
             if (arr.Length <= count || (arr.Length < DefaultCapacity)) {
                 int i, l;
-                l = (Convert.ToInt32(count / DefaultCapacity) + 1) * DefaultCapacity;
+                l = (count / DefaultCapacity + 1) * DefaultCapacity;
                 Array.Resize(ref arr, l);
                 for (i = count - 1; i < (l); i++) {
                     arr[i] = new PartLinesForScan();
@@ -129,7 +129,7 @@ namespace CGDrawLibrary.Scan {
         protected void CheckBuffer(ref PartPolyForScan[] arr, int count) {
             if (arr.Length <= count || (arr.Length < DefaultCapacity)) {
                 int i, l;
-                l = (Convert.ToInt32(count / DefaultCapacity) + 1) * DefaultCapacity;
+                l = (count / DefaultCapacity + 1) * DefaultCapacity;
                 Array.Resize(ref arr, l);
                 for (i = count - 1; i < (l); i++) {
                     arr[i] = new PartPolyForScan();
@@ -170,15 +170,15 @@ namespace CGDrawLibrary.Scan {
             MaxMinD mmD;
             bool isInitMmD;
             double mmVal, cY, yMax, yMin;
-            int minIndex, maxIndex;
-            int src = 0, dstA = 0;
+            int lastIndex, xIndex;
+            int src = 0, yIndex = 0;
             int srcA;
 
             PointD3D sp;
 
             LineXComparer comparer;
 
-            PartLinesForScan swap;
+            PartLinesForScan span;
 
             PartPolyForScan poly;
 
@@ -291,8 +291,8 @@ namespace CGDrawLibrary.Scan {
 
             mmD = new MaxMinD();
             isInitMmD = false;
-            minIndex = listX_Count - 1;
-            maxIndex = 0;
+            lastIndex = listX_Count - 1;
+            xIndex = 0;
             // For each distinct X, collect the Y where the edges meet that column and keep the
             // smallest and largest in mmD. A vertical edge at this X gives both of its ends. Any
             // other edge counts only if it continues to the right of the column. With two or more
@@ -353,18 +353,18 @@ namespace CGDrawLibrary.Scan {
                     }
                     if (++srcB >= Lines_Count) break;
                 }
-                if (++maxIndex >= minIndex) break;
+                if (++xIndex >= lastIndex) break;
             }
 
             comparer = new LineXComparer();
-            minIndex = listY_Count - 1;
-            dstA = 0;
+            lastIndex = listY_Count - 1;
+            yIndex = 0;
             foreach (double yVal in listY) {
                 // yMax is the next sorted boundary. The loop stops after index listY_Count - 2, so
-                // dstA + 1 stays within the live values. Every vertex Y is a boundary, so no edge
+                // yIndex + 1 stays within the live values. Every vertex Y is a boundary, so no edge
                 // starts or ends strictly inside a band. With isInter every crossing Y is also a
                 // boundary, so the X order found at the midpoint holds for the whole band.
-                yMax = listY[(dstA + 1)];
+                yMax = listY[(yIndex + 1)];
                 yMin = yVal;
                 // The midpoint avoids ties. At yVal, two edges leaving a shared vertex have the
                 // same X, but at cY they differ. Example: yVal 10 and yMax 20 give cY 15.
@@ -395,7 +395,7 @@ namespace CGDrawLibrary.Scan {
                 // boundary, so the row at yMax is drawn only by the band that starts there. Bands
                 // 10→20 and 20→35 give EndY 19 and 34. A band thinner than one unit keeps EndY
                 // equal to yMax.
-                if ((dstA < minIndex) && (yVal <= yMax - 1)) {
+                if ((yIndex < lastIndex) && (yVal <= yMax - 1)) {
                     poly.EndY = yMax - 1;
                 } else {
                     poly.EndY = yMax;
@@ -419,29 +419,29 @@ namespace CGDrawLibrary.Scan {
                                 isBfLine = true;
                                 poly.Lines_Count++;
                                 CheckBuffer(ref poly.Lines, poly.Lines_Count);
-                                swap = poly.Lines[poly.Lines_Count - 1];
-                                swap.Line1 = bfLine;
-                                swap.Line2 = ln;
+                                span = poly.Lines[poly.Lines_Count - 1];
+                                span.Line1 = bfLine;
+                                span.Line2 = ln;
                                 // A span's top is a true end only when one of its edges is
                                 // Terminal at the top and actually starts at this band's StartY.
                                 // Otherwise it continues from the band above. The bottom follows
                                 // the same rule at yMax.
-                                if (((swap.Line1.TopMode == PartLineAreaMode.Terminal) && (swap.Line1.FX.MinY == yVal))
-                                        || ((swap.Line2.TopMode == PartLineAreaMode.Terminal) && (swap.Line2.FX.MinY == yVal))) {
-                                    swap.TopMode = PartLineAreaMode.Terminal;
+                                if (((span.Line1.TopMode == PartLineAreaMode.Terminal) && (span.Line1.FX.MinY == yVal))
+                                        || ((span.Line2.TopMode == PartLineAreaMode.Terminal) && (span.Line2.FX.MinY == yVal))) {
+                                    span.TopMode = PartLineAreaMode.Terminal;
                                 } else {
-                                    swap.TopMode = PartLineAreaMode.WayPoint;
+                                    span.TopMode = PartLineAreaMode.WayPoint;
                                 }
-                                if (((swap.Line1.BottomMode == PartLineAreaMode.Terminal) && (swap.Line1.FX.MaxY == yMax))
-                                        || ((swap.Line2.BottomMode == PartLineAreaMode.Terminal) && (swap.Line2.FX.MaxY == yMax))) {
-                                    swap.BottomMode = PartLineAreaMode.Terminal;
+                                if (((span.Line1.BottomMode == PartLineAreaMode.Terminal) && (span.Line1.FX.MaxY == yMax))
+                                        || ((span.Line2.BottomMode == PartLineAreaMode.Terminal) && (span.Line2.FX.MaxY == yMax))) {
+                                    span.BottomMode = PartLineAreaMode.Terminal;
                                 } else {
-                                    swap.BottomMode = PartLineAreaMode.WayPoint;
+                                    span.BottomMode = PartLineAreaMode.WayPoint;
                                 }
                                 if (++srcA >= listLX_Count - 1) break;
                             }
                         }
-                        if (++dstA >= minIndex) break;
+                        if (++yIndex >= lastIndex) break;
                     }
                 }
             }
@@ -453,12 +453,12 @@ namespace CGDrawLibrary.Scan {
         /// same way as X.
         /// </summary>
         public virtual void SetLineFunctions(PointD3D[] p, Housen[] hs, System.Drawing.Color[] c, PointD[] tx, bool isInter) {
-            bool ccbe;
+            bool hasDepth;
             MaxMinD mmD;
             bool isInitMmD;
             double mmVal, cY, yMax, yMin;
-            int minIndex, maxIndex;
-            int src = 0, dstA = 0;
+            int lastIndex, xIndex;
+            int src = 0, yIndex = 0;
             int srcA;
 
             PointD3D sp;
@@ -466,7 +466,7 @@ namespace CGDrawLibrary.Scan {
 
             LineXComparer comparer;
 
-            PartLinesForScan swap;
+            PartLinesForScan span;
 
             PartLineForSacn lineItem;
 
@@ -474,7 +474,7 @@ namespace CGDrawLibrary.Scan {
 
             _IsInterSected = isInter;
 
-            ScanTargetValueMode sItem = ScanTargetValueMode.Non;
+            ScanTargetValueMode valueMode = ScanTargetValueMode.Non;
 
             Lines_Count = 0;
             PolySet_Count = 0;
@@ -485,27 +485,27 @@ namespace CGDrawLibrary.Scan {
 
             // Depth counts only when some vertex has a nonzero Z. If every Z is zero, no depth
             // lines are built.
-            ccbe = false;
+            hasDepth = false;
             foreach (PointD3D pnt in p) {
                 if (pnt.Z != 0) {
-                    ccbe = true;
+                    hasDepth = true;
                     break;
                 }
             }
-            if (ccbe) sItem |= ScanTargetValueMode.Z;
+            if (hasDepth) valueMode |= ScanTargetValueMode.Z;
 
             // An optional array is used only when its length equals the vertex count. Null or any
             // other length leaves its flag unset and builds nothing for it.
             if ((hs != null) && (hs.Length == p.Length)) {
-                sItem |= ScanTargetValueMode.Housen;
+                valueMode |= ScanTargetValueMode.Housen;
             }
             if ((c != null) && (c.Length == p.Length)) {
-                sItem |= ScanTargetValueMode.Color;
+                valueMode |= ScanTargetValueMode.Color;
             }
             if ((tx != null) && (tx.Length == p.Length)) {
-                sItem |= ScanTargetValueMode.Texture;
+                valueMode |= ScanTargetValueMode.Texture;
             }
-            _TargetValueMode = sItem;
+            _TargetValueMode = valueMode;
 
 
             listX_Count = 0;
@@ -535,7 +535,7 @@ namespace CGDrawLibrary.Scan {
             }
 
             listFZ_Count = 0;
-            if ((sItem & ScanTargetValueMode.Z) != 0) {
+            if ((valueMode & ScanTargetValueMode.Z) != 0) {
                 // Built in the same order as listLine, starting from the last vertex, so entry i
                 // belongs to edge i. The ObjIndex lookups below rely on that.
                 sp = p[p.Length - 1];
@@ -553,7 +553,7 @@ namespace CGDrawLibrary.Scan {
             }
 
             listFHs_Count = 0;
-            if ((sItem & ScanTargetValueMode.Housen) != 0) {
+            if ((valueMode & ScanTargetValueMode.Housen) != 0) {
                 sp = p[p.Length - 1];
                 Housen sH = hs[p.Length - 1];
                 PointD spsX = new PointD(sH.HX, sp.Y);
@@ -580,7 +580,7 @@ namespace CGDrawLibrary.Scan {
             }
 
             listFCr_Count = 0;
-            if ((sItem & ScanTargetValueMode.Color) != 0) {
+            if ((valueMode & ScanTargetValueMode.Color) != 0) {
                 sp = p[p.Length - 1];
                 System.Drawing.Color sC = c[p.Length - 1];
                 // R, G and B stand in the X place of their lines, so each channel is read per Y
@@ -608,7 +608,7 @@ namespace CGDrawLibrary.Scan {
                 }
             }
             listFTx_Count = 0;
-            if ((sItem & ScanTargetValueMode.Texture) != 0) {
+            if ((valueMode & ScanTargetValueMode.Texture) != 0) {
                 sp = p[p.Length - 1];
                 PointD sTx = tx[p.Length - 1];
                 PointD spsX = new PointD(sTx.X, sp.Y);
@@ -699,8 +699,8 @@ namespace CGDrawLibrary.Scan {
 
             mmD = new MaxMinD();
             isInitMmD = false;
-            minIndex = listX_Count - 1;
-            maxIndex = 0;
+            lastIndex = listX_Count - 1;
+            xIndex = 0;
             foreach (double xVal in listX) {
                 isInitMmD = true;
                 src = 0;
@@ -754,14 +754,14 @@ namespace CGDrawLibrary.Scan {
                     }
                     if (++src >= Lines_Count) break;
                 }
-                if (++maxIndex >= minIndex) break;
+                if (++xIndex >= lastIndex) break;
             }
 
             comparer = new LineXComparer();
-            minIndex = listY_Count - 1;
-            dstA = 0;
+            lastIndex = listY_Count - 1;
+            yIndex = 0;
             foreach (double yVal in listY) {
-                yMax = listY[(dstA + 1)];
+                yMax = listY[(yIndex + 1)];
                 yMin = yVal;
                 cY = (yMin + yMax) / 2;
                 listLX_Count = 0;
@@ -798,25 +798,25 @@ namespace CGDrawLibrary.Scan {
                                 }
                                 poly.Lines_Count++;
                                 CheckBuffer(ref poly.Lines, poly.Lines_Count);
-                                swap = poly.Lines[poly.Lines_Count - 1];
-                                swap.Line1 = bfLine;
-                                swap.Line2 = ln;
-                                if (((swap.Line1.TopMode == PartLineAreaMode.Terminal) && (swap.Line1.FX.MinY == yVal))
-                                        || ((swap.Line2.TopMode == PartLineAreaMode.Terminal) && (swap.Line2.FX.MinY == yVal))) {
-                                    swap.TopMode = PartLineAreaMode.Terminal;
+                                span = poly.Lines[poly.Lines_Count - 1];
+                                span.Line1 = bfLine;
+                                span.Line2 = ln;
+                                if (((span.Line1.TopMode == PartLineAreaMode.Terminal) && (span.Line1.FX.MinY == yVal))
+                                        || ((span.Line2.TopMode == PartLineAreaMode.Terminal) && (span.Line2.FX.MinY == yVal))) {
+                                    span.TopMode = PartLineAreaMode.Terminal;
                                 } else {
-                                    swap.TopMode = PartLineAreaMode.WayPoint;
+                                    span.TopMode = PartLineAreaMode.WayPoint;
                                 }
-                                if (((swap.Line1.BottomMode == PartLineAreaMode.Terminal) && (swap.Line1.FX.MaxY == yMax))
-                                        || ((swap.Line2.BottomMode == PartLineAreaMode.Terminal) && (swap.Line2.FX.MaxY == yMax))) {
-                                    swap.BottomMode = PartLineAreaMode.Terminal;
+                                if (((span.Line1.BottomMode == PartLineAreaMode.Terminal) && (span.Line1.FX.MaxY == yMax))
+                                        || ((span.Line2.BottomMode == PartLineAreaMode.Terminal) && (span.Line2.FX.MaxY == yMax))) {
+                                    span.BottomMode = PartLineAreaMode.Terminal;
                                 } else {
-                                    swap.BottomMode = PartLineAreaMode.WayPoint;
+                                    span.BottomMode = PartLineAreaMode.WayPoint;
                                 }
                                 if (++srcA >= listLX_Count - 1) break;
                             }
                         }
-                        if (++dstA >= minIndex) break;
+                        if (++yIndex >= lastIndex) break;
                     }
                 }
             }
