@@ -214,25 +214,26 @@ namespace CGDrawLibrary.Optic
 
 
     /// <summary>
-    /// GetColorDelta returns l and e here, which land in e and x. Dividing by 7 gives table
-    /// indices; both must stay in 0..127 or the lookup throws, and a negative e or x fails.
+    /// GetColorDelta returns l, the distance from the white axis, and e, the brightness along it.
+    /// Dividing by 7 gives table indices; both must stay in 0..127 or the lookup throws, and a
+    /// negative l or e fails.
     /// </summary>
     public byte GetColorDeltaAngleSimple(int r, int g, int b)
     {
-      double e, x;
-      GetColorDelta(r, g, b, out e, out x);
+      double l, e;
+      GetColorDelta(r, g, b, out l, out e);
+      int dy = (int)(l /  7);
       int dx = (int)(e /  7);
-      int dy = (int)(x /  7);
       // Index [0][0] holds 255 as an "undefined angle" marker rather than a real angle.
-      return _ArrAtan[dx][dy];
+      return _ArrAtan[dy][dx];
     }
     public byte GetColorDeltaAngleSimpleX2(int r, int g, int b)
     {
-      double e, x;
-      GetColorDelta(r, g, b, out e, out x);
+      double l, e;
+      GetColorDelta(r, g, b, out l, out e);
+      int dy = (int)(l /  7);
       int dx = (int)(e /  7);
-      int dy = (int)(x /  7);
-      return _ArrAtanX2[dx][dy];
+      return _ArrAtanX2[dy][dx];
     }
     public void GetColorDeltaAngle(int r, int g, int b, out double ay, out double ax, out double e)
     {
@@ -271,8 +272,8 @@ namespace CGDrawLibrary.Optic
           {
             // Values are degrees 0..90 for the non-negative quadrant. In the X2 table they are
             // doubled to 0..180, which still fits in a byte.
-            _ArrAtan  [y][x] = (byte)(int)(Math.Atan2((double)y, (double)x) * Kv);
-            _ArrAtanX2[y][x] = (byte)(int)(Math.Atan2((double)y, (double)x) * Kv * 2);
+            _ArrAtan  [y][x] = (byte)(int)(Math.Atan2(y, x) * Kv);
+            _ArrAtanX2[y][x] = (byte)(int)(Math.Atan2(y, x) * Kv * 2);
           }
         }
       }
