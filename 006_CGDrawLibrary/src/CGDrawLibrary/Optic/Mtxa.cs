@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 
 namespace CGDrawLibrary.Optic
 {
@@ -92,9 +91,6 @@ namespace CGDrawLibrary.Optic
     /// </summary>
     public void ClearData(bool isSetArea)
     {
-      // The stopwatch result is never read.
-      Stopwatch sw = new Stopwatch();
-      sw.Start();
       int n = _Length.Length;
       // Clears everything when no area has been set or when the caller asks for a full clear.
       // Otherwise it uses the area from SetClearArea.
@@ -136,7 +132,6 @@ namespace CGDrawLibrary.Optic
             break;
         }
       }
-      sw.Stop();
     }
     /// <summary>
     ///クリアする領域をコピーする2次元配列を作成。
