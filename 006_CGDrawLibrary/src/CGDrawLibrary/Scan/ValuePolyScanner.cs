@@ -130,12 +130,12 @@ namespace CGDrawLibrary.Scan
             ScanValue ret = new ScanValue();
             double x0,x1;
 
-            int a = 0;
+            int i = 0;
             foreach (PartPolyForScan p in ScanData.PolySet)
             {
                 if (p.StartY <= y && y<=p.EndY)
                 {
-                    int f = 0;
+                    int j = 0;
                     foreach (PartLinesForScan l in p.Lines)
                     {
                         x0 = Geometry.GetPointXOnLineFunction(l.Line1.FX, y);
@@ -160,11 +160,11 @@ namespace CGDrawLibrary.Scan
                         
                         // Only the first Lines_Count entries are considered, whatever the list
                         // holds.
-                        f++; if (f >= p.Lines_Count){ break;}
+                        j++; if (j >= p.Lines_Count){ break;}
                     }
                 }
                 // Only the first PolySet_Count polygons are considered.
-                a++; if (a >= ScanData.PolySet_Count){ break;}
+                i++; if (i >= ScanData.PolySet_Count){ break;}
             }
 
             // If no span contains (x, y), a fresh ScanValue with default fields is returned.
