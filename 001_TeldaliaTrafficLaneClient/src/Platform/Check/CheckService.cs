@@ -162,9 +162,9 @@ namespace Teldalia.TrafficLane.Client.Platform.Check
             {
                 // A Mat over a rectangle shares pixels with its parent, so Clone gives the
                 // response its own copy.
-                var img1 = new Mat(originalImage.Source, matchedRectangle).Clone();
+                var matchedImage = new Mat(originalImage.Source, matchedRectangle).Clone();
 
-                var res = false;
+                var isDetected = false;
 
                 Bitmap matchedBitmap = null;
                 Bitmap antinoiseBitmap = null;
@@ -172,12 +172,12 @@ namespace Teldalia.TrafficLane.Client.Platform.Check
                 LineD[] lines = null;
 
                 // 単色画像に対して輪郭認識を行い、点と線を取得する
-                using (var bmp1 = img1.ToBitmap())
+                using (var bitmap = matchedImage.ToBitmap())
                 {
                     const short threshold = 20;
 
-                    // This height depends on the side. None gives 0.
-                    var height1 = position switch
+                    // This angle depends on the side. None gives 0.
+                    var angle = position switch
                     {
                         LinePosition.Left => 120,
                         LinePosition.Right => 60,
@@ -185,21 +185,21 @@ namespace Teldalia.TrafficLane.Client.Platform.Check
                     };
 
                     // Any colour other than white or yellow is identified as blue.
-                    var color1 = color switch
+                    var colorMode = color switch
                     {
                         LineColor.White => IdentifyingColorModes.White,
                         LineColor.Orange => IdentifyingColorModes.Yellow,
                         _ => IdentifyingColorModes.Blue,
                     };
 
-                    res = TrafficIdentifying.GetLineBitmapInfo(bmp1, color1, height1, 40, threshold, out matchedBitmap, out antinoiseBitmap, out points, out lines);
+                    isDetected = TrafficIdentifying.GetLineBitmapInfo(bitmap, colorMode, angle, 40, threshold, out matchedBitmap, out antinoiseBitmap, out points, out lines);
                 }
 
                 var pointsCollection = new List<CompatiblePoint>();
                 var linesCollection = new List<LineSegmentPoint>();
 
                 // When detection fails, empty lists are returned rather than null.
-                if (res)
+                if (isDetected)
                 {
                     foreach (var x in points)
                     {
@@ -215,7 +215,7 @@ namespace Teldalia.TrafficLane.Client.Platform.Check
 
                 return new HoughLiningResponse
                 {
-                    MatchedImage = img1,
+                    MatchedImage = matchedImage,
                     MatchedBitmap = matchedBitmap,
                     AntiNoiseBitmap = antinoiseBitmap,
                     Points = pointsCollection,
@@ -479,13 +479,13 @@ namespace Teldalia.TrafficLane.Client.Platform.Check
                 // at most three items.
                 while (queue.Count > 0)
                 {
-                    var remove = queue.First();
+                    var oldest = queue.First();
                     // Without a selector, only items that are themselves a TrafficLaneImage get
                     // unloaded.
-                    var img = oldestImageSelector?.Invoke(remove) ?? remove as TrafficLaneImage;
+                    var img = oldestImageSelector?.Invoke(oldest) ?? oldest as TrafficLaneImage;
                     img?.Unload();
 
-                    queue.Remove(remove);
+                    queue.Remove(oldest);
                 }
 
                 // The second collect reclaims objects freed by the finalizers that the wait has
