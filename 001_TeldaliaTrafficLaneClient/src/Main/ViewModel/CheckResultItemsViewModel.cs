@@ -141,9 +141,7 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
         {
             get
             {
-                var criterion = SelectedEntity?.LatestCriterion;
-                var result = CheckService.GetCalculateExfoliationResult(criterion);
-                return result;
+                return CheckService.GetCalculateExfoliationResult(SelectedEntity?.LatestCriterion);
             }
             set
             {
@@ -770,9 +768,9 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
                     {
                         // First throws if the requested item is not in the reloaded list. Without
                         // a request, the first item by shooting time is selected.
-                        var i = (selectedEntity != null ? Entities.First(x => x.CheckResultItemId == selectedEntity.CheckResultItemId) : Entities.FirstOrDefault());
-                        SelectedEntity = i;
-                        return i;
+                        var entity = (selectedEntity != null ? Entities.First(x => x.CheckResultItemId == selectedEntity.CheckResultItemId) : Entities.FirstOrDefault());
+                        SelectedEntity = entity;
+                        return entity;
                     });
                 }
 
@@ -941,28 +939,25 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
                             templateImage != null);
 
                         // カラーチェック
-                        var r = await CheckService.RunLineColorCheckAsync(
+                        var lineColorCheckResponse = await CheckService.RunLineColorCheckAsync(
                             houghLiningResponse?.MatchedImage, houghLiningResponse?.Points, resultImage, 
                             initRect, lineColor, houghLiningResponse?.Lines, templateImage?.RoadGammaAverage);
 
                         // A null colour-check response gives a null rate. A null rate fails the
                         // threshold comparison, so exfoliation is not calculated.
-                        var result2 = r switch { null => default(double?), _ => r.Rate };
-                        var settingsColorThreshold = Properties.Settings.Default.ColorThreshold;
-
                         // 検査
-                        if (result2 > settingsColorThreshold)
+                        if (lineColorCheckResponse?.Rate > Properties.Settings.Default.ColorThreshold)
                         {
                             // The scalar comes from the edited criterion when a ModifiedItem
                             // exists, even if that criterion is null.
-                            var result = (item.ModifiedItem == null) ? (item.CalculateExfoliationCriterion as TemplateMatchingCriterion)?.Scalar : (item.ModifiedItem.CalculateExfoliationCriterion as TemplateMatchingCriterion)?.Scalar;
+                            var contourColor = (item.ModifiedItem == null) ? (item.CalculateExfoliationCriterion as TemplateMatchingCriterion)?.Scalar : (item.ModifiedItem.CalculateExfoliationCriterion as TemplateMatchingCriterion)?.Scalar;
                             
                             calculateExfoliationResponse = await CheckService.RunCalculateExfoliationAsync( 
                                 houghLiningResponse?.MatchedImage, houghLiningResponse?.MatchedBitmap, houghLiningResponse?.AntiNoiseBitmap, 
                                 houghLiningResponse?.Points, resultImage, orignalResultImage, initRect, 
                                 houghLiningResponse?.Lines, lineColor,
                                 disposesPointedImage: true,
-                                defaultContourColor: result);
+                                defaultContourColor: contourColor);
                         }
 
                         // An edit that did not set a criterion takes the newly matched one, or the
@@ -1077,8 +1072,8 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
                     // ログのバックアップを裏で作る
                     if (Data is int id)
                     {
-                        var ids = await ServiceContext.GetAsync(new CheckResultItemLogStringsRequest() { CheckResultId = id });
-                        ResultLogManager.DoOutResultBackupData(ids);
+                        var lines = await ServiceContext.GetAsync(new CheckResultItemLogStringsRequest() { CheckResultId = id });
+                        ResultLogManager.DoOutResultBackupData(lines);
                     }
 
                     // 進捗を更新
@@ -1184,29 +1179,27 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
             {
                 // For a null Rate, ToString() gives an empty string, so the percentage is
                 // formatted only when a value exists. For example, 0.853 is shown as "85.3%".
-                var r = SelectedEntity.Rate.ToString();
-                if (r.Length > 0)
+                var rateText = SelectedEntity.Rate.ToString();
+                if (rateText.Length > 0)
                 {
-                    r = $"{SelectedEntity.Rate.Value.ToString("0.0%")}";
+                    rateText = $"{SelectedEntity.Rate.Value.ToString("0.0%")}";
                 }
-                var ns = string.Empty;
+                var side = string.Empty;
                 if (SelectedEntity.Position == Teldalia.TrafficLane.Checker.Model.Enum.LinePosition.Left)
                 {
-                    ns = "左";
+                    side = "左";
                 }
                 else if (SelectedEntity.Position == Teldalia.TrafficLane.Checker.Model.Enum.LinePosition.Right)
                 {
-                    ns = "右";
+                    side = "右";
                 }
                 else if (SelectedEntity.Position == Teldalia.TrafficLane.Checker.Model.Enum.LinePosition.Both)
                 {
-                    ns = "両";
+                    side = "両";
                 }
                 // The label uses the stored position and criterion, not the edited ones. With no
                 // selection the catch clears both labels.
-                ns = @"  " + "No." + SelectedEntity.CheckResultItemId.ToString() + @"　" + SelectedEntity.ResultImage.FileName + @"　" + r + @"　" + SelectedEntity.CalculateExfoliationCriterion?.Display + @"　　　" + ns + @"側の区画線です";
-
-                MessageStringData = ns;
+                MessageStringData = @"  " + "No." + SelectedEntity.CheckResultItemId.ToString() + @"　" + SelectedEntity.ResultImage.FileName + @"　" + rateText + @"　" + SelectedEntity.CalculateExfoliationCriterion?.Display + @"　　　" + side + @"側の区画線です";
 
                 var all = Entities.Count;
                 var done = 0;
@@ -1217,9 +1210,9 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
                     if (x.HasBeenChecked)
                         done++;
                 }
-                string s = Path.GetDirectoryName(SelectedEntity.ResultImage.FilePath);
+                string folder = Path.GetDirectoryName(SelectedEntity.ResultImage.FilePath);
 
-                MessageEditStatus = $"{s}  [チェック済: {done}/{all}]";
+                MessageEditStatus = $"{folder}  [チェック済: {done}/{all}]";
 
             }
             catch
