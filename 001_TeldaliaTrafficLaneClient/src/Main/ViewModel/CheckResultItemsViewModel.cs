@@ -894,7 +894,7 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
 
                     // 事前検索結果より元画像オブジェクトを作成し、検査結果オブジェクトの検査結果画像とする。（後続処理で境界線の描画を行う）
                     var resultImage = new TrafficLaneImage(resultGroup.First().ResultImage.FilePath, false);
-                    var orignalResultImage = (TrafficLaneImage)null;
+                    TrafficLaneImage orignalResultImage = null;
 
                     foreach (var item in resultGroup)
                     {

@@ -604,7 +604,7 @@ namespace Teldalia.TrafficLane.Client.Main.ViewModel
                 SelectedIndex = i;
 
                 using var maskImage = GetRoadAreaMask(roadAreas, searchImage);
-                var resultImage = (TrafficLaneImage)null;
+                TrafficLaneImage resultImage = null;
                 var resultImageFilePath = string.Empty;
                 foreach (var lineOption in lineOptions)
                 {
