@@ -138,13 +138,13 @@ namespace Teldalia.TrafficLane.Client.Main.View
             var vm = (MainViewModel)this.DataContext;
             vm.IsAIRoadArea = e.IsAIRoadArea;
 
-            this.DoCheckFolderActionAsync( e.TargetItems );
+            this.DoCheckFolderAction( e.TargetItems );
         }
 
         /// <summary>
-        /// ActionフォルダマッチングAsync
+        /// Actionフォルダマッチング
         /// </summary>
-        private void DoCheckFolderActionAsync( List<FolderVDTO> items )
+        private void DoCheckFolderAction( List<FolderVDTO> items )
         {
             this.DoCheckFolder( items );
         }
@@ -181,8 +181,8 @@ namespace Teldalia.TrafficLane.Client.Main.View
                     // This folder's output is "<FolderPath>\<FolderName> 診断結果\Result.csv". For
                     // example, FolderPath "D:\a" and FolderName "R1" give "D:\a\R1
                     // 診断結果\Result.csv". Success is judged later only by this file existing.
-                    var dstPath = Path.Combine(item.Info.FolderPath, item.Info.FolderName + " 診断結果");
-                    var dstPath_Result = Path.Combine(dstPath, "Result.csv");
+                    var resultFolder = Path.Combine(item.Info.FolderPath, item.Info.FolderName + " 診断結果");
+                    var resultFilePath = Path.Combine(resultFolder, "Result.csv");
 
                     // 非同期読込中フラグ
                     Batch.Batch.IsLoadingUnit = true;
@@ -312,7 +312,7 @@ namespace Teldalia.TrafficLane.Client.Main.View
                             // Both the result folder and Result.csv must exist to count as
                             // finished. Otherwise the row is marked as an error even though no
                             // exception was thrown.
-                            if (Directory.Exists(dstPath) && File.Exists(dstPath_Result))
+                            if (Directory.Exists(resultFolder) && File.Exists(resultFilePath))
                             {
                                 item.Info.FolderStatus = NodeFolderStatuses.Success;
                                 Batch.Batch.RunningUnitValue = 0;
