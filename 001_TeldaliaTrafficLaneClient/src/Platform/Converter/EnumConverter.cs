@@ -31,12 +31,12 @@ namespace Teldalia.TrafficLane.Client.Platform.Converter
         private T? TryConvertParameter(object parameter)
         {
             // A null or unknown parameter gives null. Matching is case-sensitive.
-            if (!System.Enum.TryParse(parameter as string, out T lineColor))
+            if (!System.Enum.TryParse(parameter as string, out T member))
             {
                 return null;
             }
 
-            return lineColor;
+            return member;
         }
     }
 }
