@@ -213,12 +213,9 @@ namespace Teldalia.TrafficLane.Client.Platform.Dialog.ViewModel
         /// <inheritdoc />
         protected override void OnInitialized()
         {
-            const Environment.SpecialFolder desktop = Environment.SpecialFolder.Desktop;
-            this.DesktopCommand = BuildCommand(desktop);
-            const Environment.SpecialFolder document = Environment.SpecialFolder.Personal;
-            this.DocumentCommand = BuildCommand(document);
-            const Environment.SpecialFolder myPictures = Environment.SpecialFolder.MyPictures;
-            this.PictureCommand = BuildCommand(myPictures);
+            this.DesktopCommand = BuildCommand(Environment.SpecialFolder.Desktop);
+            this.DocumentCommand = BuildCommand(Environment.SpecialFolder.Personal);
+            this.PictureCommand = BuildCommand(Environment.SpecialFolder.MyPictures);
 
             // The commands are assigned after construction, so the bindings are told about them
             // explicitly.
