@@ -20,32 +20,32 @@ namespace Teldalia.TrafficLane.Client.ViewSettings
         {
             this.Name = name;
 
-            var tempKey = string.Empty;
+            var keyText = string.Empty;
             if (key != string.Empty)
             {
-                tempKey = key.ToUpper();
+                keyText = key.ToUpper();
             }
 
             if (label != null)
             {
-                if (tempKey == string.Empty)
+                if (keyText == string.Empty)
                 {
-                    tempKey = label.Text;
+                    keyText = label.Text;
                 }
                 else
                 {
-                    label.Text = tempKey;
+                    label.Text = keyText;
                 }
             }
 
             // Case-insensitive: "esc" and "escape" both become "Escape".
-            if (tempKey.ToLower() == "esc" || tempKey.ToLower() == "escape")
+            if (keyText.ToLower() == "esc" || keyText.ToLower() == "escape")
             {
-                tempKey = "Escape";
+                keyText = "Escape";
             }
 
             var converter = new KeyConverter();
-            this.Key = (Key)converter.ConvertFromString(tempKey);
+            this.Key = (Key)converter.ConvertFromString(keyText);
             this.Label = label;
             this.Control = control;
         }
@@ -226,14 +226,14 @@ namespace Teldalia.TrafficLane.Client.ViewSettings
         /// </summary>
         private static object SearchObject(DependencyObject obj, string name)
         {
-            var temp = name.ToLower();
+            var lowerName = name.ToLower();
 
             foreach (var child in LogicalTreeHelper.GetChildren(obj))
             {
                 if (child is RadioButton)
                 {
                     var ctl = (RadioButton)child;
-                    if (CheckRightText(ctl.Name.ToLower(), temp))
+                    if (CheckRightText(ctl.Name.ToLower(), lowerName))
                     {
                         return ctl;
                     }
@@ -241,7 +241,7 @@ namespace Teldalia.TrafficLane.Client.ViewSettings
                 else if (child is CheckBox)
                 {
                     var ctl = (CheckBox)child;
-                    if (CheckRightText(ctl.Name.ToLower(), temp))
+                    if (CheckRightText(ctl.Name.ToLower(), lowerName))
                     {
                         return ctl;
                     }
@@ -249,7 +249,7 @@ namespace Teldalia.TrafficLane.Client.ViewSettings
                 else if (child is Button)
                 {
                     var ctl = (Button)child;
-                    if (CheckRightText(ctl.Name.ToLower(), temp))
+                    if (CheckRightText(ctl.Name.ToLower(), lowerName))
                     {
                         return ctl;
                     }
@@ -257,7 +257,7 @@ namespace Teldalia.TrafficLane.Client.ViewSettings
 
                 if (child is DependencyObject dobject)
                 {
-                    var retControl = SearchObject(dobject, temp);
+                    var retControl = SearchObject(dobject, lowerName);
                     if (retControl != null)
                     {
                         return retControl;
