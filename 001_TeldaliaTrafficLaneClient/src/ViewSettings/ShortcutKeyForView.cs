@@ -38,12 +38,12 @@ namespace Teldalia.TrafficLane.Client.ViewSettings
 
 		private static void loadAndMake(string filename)
 		{
-			string exefile = System.Windows.Forms.Application.StartupPath;
-			exefile = Path.Combine(exefile, filename);
-			_Path = exefile;
-			if (File.Exists(exefile))
+			string filePath = System.Windows.Forms.Application.StartupPath;
+			filePath = Path.Combine(filePath, filename);
+			_Path = filePath;
+			if (File.Exists(filePath))
 			{
-				_Xdoc.Load(exefile);
+				_Xdoc.Load(filePath);
 			}
 			else
 			{
@@ -52,7 +52,7 @@ namespace Teldalia.TrafficLane.Client.ViewSettings
 				XmlElement view = _Xdoc.CreateElement("view");
 				_Xdoc.AppendChild(declaration);
 				_Xdoc.AppendChild(view);
-				_Xdoc.Save(exefile);
+				_Xdoc.Save(filePath);
 			}
 		}
 
