@@ -30,19 +30,19 @@ namespace Teldalia.TrafficLane.Checker.Preparation
 
         private IEnumerable<TemplateInformation> GenerateTemplateInformations(GenerateTemplateImageRequest request)
         {
-            var sl = request.SquareSideLength;
+            var squareSideLength = request.SquareSideLength;
             // Cut-corner leg length; e.g. side 100 and ratio 0.2 give 20.
-            var tl = sl * request.TriangleSideLengthRatio;
-            foreach (var p in request.Options)
+            var triangleSideLength = squareSideLength * request.TriangleSideLengthRatio;
+            foreach (var option in request.Options)
             {
-                var lp = p.Position;
-                var lc = p.Color;
+                var position = option.Position;
+                var color = option.Color;
                 // e.g. "Left.White.Template.jpg".
-                var fileName = $"{lp}.{lc}.{TemplateSuffix}.jpg";
-                var image = new Mat(new OpenCvSharp.Size(sl, sl), MatType.CV_8UC3, Scalar.Black);
+                var fileName = $"{position}.{color}.{TemplateSuffix}.jpg";
+                var image = new Mat(new OpenCvSharp.Size(squareSideLength, squareSideLength), MatType.CV_8UC3, Scalar.Black);
                 // The fill colour comes from the option; a null or unknown colour falls back to
                 // white.
-                image.FillConvexPoly(this.GetPoints(lp, image.Width, image.Height, tl), this.GetScalar(lc, Scalar.White));
+                image.FillConvexPoly(this.GetPoints(position, image.Width, image.Height, triangleSideLength), this.GetScalar(color, Scalar.White));
 
                 // Lazy iterator: templates are only built while the result is enumerated, and
                 // again on each enumeration.
@@ -50,7 +50,7 @@ namespace Teldalia.TrafficLane.Checker.Preparation
                 {
                     Image = image,
                     FileName = fileName,
-                    BaseLines = this.GetLines(lp, image.Width, image.Height, tl),
+                    BaseLines = this.GetLines(position, image.Width, image.Height, triangleSideLength),
                 };
             }
         }
