@@ -87,18 +87,18 @@ namespace Teldalia.TrafficLane.Checker.PseudoDatabase
         public TEntity ExecuteSingle()
         {
             this.WaitBusy();
-            IEnumerable<TEntity> filteredIEntityList = null;
+            IEnumerable<TEntity> filteredEntities = null;
             // Up to 100 attempts one millisecond apart; any match count other than one stops
             // retrying at once.
             for (int j = 0; j < 100; j++)
             {
                 try
                 {
-                    filteredIEntityList = this.Execute() as IEnumerable<TEntity>;
-                    if (filteredIEntityList != null)
+                    filteredEntities = this.Execute() as IEnumerable<TEntity>;
+                    if (filteredEntities != null)
                     {
-                        if (filteredIEntityList.Count() == 1)
-                            return filteredIEntityList.Single();
+                        if (filteredEntities.Count() == 1)
+                            return filteredEntities.Single();
 
                         else
                             break;
@@ -110,7 +110,7 @@ namespace Teldalia.TrafficLane.Checker.PseudoDatabase
             }
             try
             {
-                return filteredIEntityList.First();
+                return filteredEntities.First();
             }
             catch (Exception)
             {
@@ -170,10 +170,10 @@ namespace Teldalia.TrafficLane.Checker.PseudoDatabase
                         TEntity[] snapshot = this.Database.ToArray();
                         for (int i = 0; i < snapshot.Length; i++)
                         {
-                            TEntity p = snapshot[i];
-                            if (this.AndPredicates == null || this.AndPredicates.All(x => x(p)))
-                                if (this.OrPredicates == null || this.OrPredicates.Any(x => x(p)))
-                                    filteredEntities.Add(p);
+                            TEntity entity = snapshot[i];
+                            if (this.AndPredicates == null || this.AndPredicates.All(x => x(entity)))
+                                if (this.OrPredicates == null || this.OrPredicates.Any(x => x(entity)))
+                                    filteredEntities.Add(entity);
                         }
                         break; //ロックされていない
                     }

@@ -30,8 +30,8 @@ namespace Teldalia.TrafficLane.Checker.PseudoDatabase
                 System.Threading.Thread.Sleep(1);
                 // Copied to a list first, so the list can be removed from without enumerating it
                 // at the same time.
-                foreach (var p in this.FilteredEntities.ToList())
-                    this.Database.Remove(p);
+                foreach (var entity in this.FilteredEntities.ToList())
+                    this.Database.Remove(entity);
             }
             finally
             {

@@ -61,21 +61,21 @@ namespace Teldalia.TrafficLane.Checker.PseudoDatabase
 
                 try
                 {
-                    var e = Activator.CreateInstance<T>();
+                    var entity = Activator.CreateInstance<T>();
 
-                    var fr = createRequest.GetType().GetProperties();
-                    foreach (PropertyInfo requestTypePorperty in fr)
+                    var requestProperties = createRequest.GetType().GetProperties();
+                    foreach (PropertyInfo requestTypePorperty in requestProperties)
                     {
                         PropertyInfo entityTypeProperty = typeof(T).GetProperty(requestTypePorperty.Name);
                         if (entityTypeProperty != null)
                             if (entityTypeProperty.CanWrite)
-                                entityTypeProperty.SetValue(e, requestTypePorperty.GetValue(createRequest));
+                                entityTypeProperty.SetValue(entity, requestTypePorperty.GetValue(createRequest));
                     }
 
                     // Assigned after the property copy so that any key value in the request is
                     // overwritten.
-                    e.IntegerKey = id;
-                    this.Database.Add(e);
+                    entity.IntegerKey = id;
+                    this.Database.Add(entity);
                 }
                 finally
                 {

@@ -36,7 +36,7 @@ namespace Teldalia.TrafficLane.Checker.PseudoDatabase
         public override UpdatedResponse Execute()
         {
             this.WaitBusy();
-            var updatedinstance = base.Execute();
+            var updatedResponse = base.Execute();
 
             try
             {
@@ -44,16 +44,16 @@ namespace Teldalia.TrafficLane.Checker.PseudoDatabase
                 var requestType = this.updateRequest.GetType();
                 var filteredList = this.FilteredEntities.ToList();
 
-                var fr = requestType.GetProperties();
+                var requestProperties = requestType.GetProperties();
                 // Every matching property is copied, including nulls and defaults, so unset
                 // request values overwrite the stored values.
-                foreach (PropertyInfo requestTypePorperty in fr)
+                foreach (PropertyInfo requestTypePorperty in requestProperties)
                 {
                     PropertyInfo entityTypeProperty = typeof(T).GetProperty(requestTypePorperty.Name);
                     if (entityTypeProperty != null)
                         if (entityTypeProperty.CanWrite)
-                            foreach (T p in filteredList)
-                                entityTypeProperty.SetValue(p, requestTypePorperty.GetValue(this.updateRequest));
+                            foreach (T entity in filteredList)
+                                entityTypeProperty.SetValue(entity, requestTypePorperty.GetValue(this.updateRequest));
                 }
             }
             finally
@@ -61,7 +61,7 @@ namespace Teldalia.TrafficLane.Checker.PseudoDatabase
                 this.IsBusy_Update = false;
             }
 
-            return updatedinstance;
+            return updatedResponse;
         }
 
         #endregion
