@@ -124,13 +124,11 @@ namespace Teldalia.TrafficLane.Checker.Detection
             // counts as None.
             calculator.IsYellow = color == LineColor.Orange;
 
-            var rate = calculator.CulcRateOfExfoliation(
+            return calculator.CulcRateOfExfoliation(
                 matchedBmp,
                 antinoiseBmp,
                 points.Select(x => x.SystemPoint).ToArray()
             );
-
-            return rate;
         }
 
         private void DrawPolylines(Mat image, IEnumerable<OpenCvSharp.Point> points, Scalar? color)

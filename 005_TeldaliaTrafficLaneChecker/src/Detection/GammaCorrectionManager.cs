@@ -53,8 +53,7 @@ namespace Teldalia.TrafficLane.Checker.Detection
                     {
                         // Values above 255 are clamped so the conversion back to bytes stays in
                         // range.
-                        var val = *value;
-                        *value = Math.Min(val * ratio, 255);
+                        *value = Math.Min(*value * ratio, 255);
                     });
                 }
 

@@ -1,6 +1,5 @@
 using System;
 using OpenCvSharp;
-using System.Windows.Media.Imaging;
 
 namespace Teldalia.TrafficLane.Checker.Model {
     /// <summary>
@@ -44,7 +43,7 @@ namespace Teldalia.TrafficLane.Checker.Model {
         /// </summary>
         public override string ToString() => FormattableString.Invariant($"{SourceFileName},{RectangleData.Replace(" ", string.Empty)},{MinValue},{MaxValue},{MatchedCriterion?.AverageMaxValue},") +
             FormattableString.Invariant($"{MatchedCriterion?.PopulationStandardDeviationMaxValue},") +
-            $"{(MatchedCriterion?.Metadata as BitmapMetadata)?.Rating},{(MatchedCriterion?.Metadata as BitmapMetadata)?.Comment}";
+            $"{MatchedCriterion?.Metadata?.Rating},{MatchedCriterion?.Metadata?.Comment}";
 
         public void Dispose() {
             // ResultImage, RawImage and BlendedTemplateImage are each disposed through

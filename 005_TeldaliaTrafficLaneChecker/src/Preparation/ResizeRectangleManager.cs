@@ -13,18 +13,15 @@ namespace Teldalia.TrafficLane.Checker.Preparation
         {
             // The clone is kept, not disposed, because the resize closure reads it later.
             var clonedMatchedPart = new Mat(request.OriginalImage.Source, request.MatchedRectangle).Clone();
+            return new ResizeRectangleResponse()
             {
-                return new ResizeRectangleResponse()
+                ResizedImage = new TrafficLaneImage(() =>
                 {
-                    ResizedImage = new TrafficLaneImage(() =>
-                    {
-                        // Destination size comes from request.Size; scale factors 0 let it decide
-                        // the result size.
-                        var resizeImage = clonedMatchedPart.Resize(request.Size, 0, 0, InterpolationFlags.Linear);
-                        return resizeImage;
-                    })
-                };
-            }
+                    // Destination size comes from request.Size; scale factors 0 let it decide
+                    // the result size.
+                    return clonedMatchedPart.Resize(request.Size, 0, 0, InterpolationFlags.Linear);
+                })
+            };
         }
     }
 }

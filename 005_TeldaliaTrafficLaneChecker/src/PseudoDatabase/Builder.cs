@@ -182,10 +182,6 @@ namespace Teldalia.TrafficLane.Checker.PseudoDatabase
                 }
 
             }
-            catch (Exception)
-            {
-                throw;
-            }
             finally
             {
                 this.IsBusy_Filter = false;
