@@ -70,7 +70,7 @@ namespace Teldalia.TrafficLane.Checker.Detection
         {
             // Each segment is ordered so that the end with the smaller Y, nearer the image top, is
             // taken as the north point.
-            var hermites = lines.Select(x => x.P1.Y < x.P2.Y ? new
+            var segmentEnds = lines.Select(x => x.P1.Y < x.P2.Y ? new
             {
                 NorthPoint = new CompatiblePoint(x.P1.X, x.P1.Y),
                 SouthPoint = new CompatiblePoint(x.P2.X, x.P2.Y),
@@ -81,8 +81,8 @@ namespace Teldalia.TrafficLane.Checker.Detection
                 SouthPoint = new CompatiblePoint(x.P1.X, x.P1.Y),
             }).ToList();
 
-            return this.GetPoints(hermites.Select(x => x.NorthPoint), width, height)
-                .Concat(this.GetPoints(hermites.Select(x => x.SouthPoint), width, height))
+            return this.GetPoints(segmentEnds.Select(x => x.NorthPoint), width, height)
+                .Concat(this.GetPoints(segmentEnds.Select(x => x.SouthPoint), width, height))
                 .ToList();
         }
 

@@ -141,10 +141,10 @@ namespace Teldalia.TrafficLane.Checker.Detection
                     matchedLines.Clear();
 
                     // 直線は優先度にそって取得
-                    foreach (var x in houghLines)
+                    foreach (var houghLine in houghLines)
                     {
                         // 線分の角度が条件に合致しているか
-                        var angle = this.GetLineAngle(x);
+                        var angle = this.GetLineAngle(houghLine);
                         // A null criterion (PicksLongestLines) lets every segment through.
                         // Otherwise the segment is skipped unless its angle is strictly inside the
                         // range.
@@ -154,7 +154,7 @@ namespace Teldalia.TrafficLane.Checker.Detection
                         }
 
                         // 直線が画像矩形領域と交差しているか
-                        var intersectionLine = this.GetRectangleIntersection(x, matchedImage.Width, matchedImage.Height, position);
+                        var intersectionLine = this.GetRectangleIntersection(houghLine, matchedImage.Width, matchedImage.Height, position);
 
                         // 交点の検出に成功したら結果に格納
                         if (intersectionLine != null)
@@ -705,10 +705,10 @@ namespace Teldalia.TrafficLane.Checker.Detection
             // 選択された白線の辺が線分と交差するか、線分を走査していく
             foreach (var searchLine in searchLines)
             {
-                foreach (var x in searchLine)
+                foreach (var edge in searchLine)
                 {
-                    var intersectPoint = line.LineIntersection(x);
-                    if (this.Between(intersectPoint, x))
+                    var intersectPoint = line.LineIntersection(edge);
+                    if (this.Between(intersectPoint, edge))
                     {
                         returnValue.Add(intersectPoint.Value);
                         // Only the first edge hit in each group counts.
@@ -780,7 +780,7 @@ namespace Teldalia.TrafficLane.Checker.Detection
         /// <returns>垂線の交点間がつながれた線分</returns>
         private LineSegmentPoint? GetVerticalLineDistance(LineSegmentPoint sourceLine, Point sourcePoint, LineSegmentPoint targetLine, Point targetPoint)
         {
-            foreach (var x in new[]
+            foreach (var candidate in new[]
             {
                 new
                 {
@@ -798,10 +798,10 @@ namespace Teldalia.TrafficLane.Checker.Detection
                 }
             })
             {
-                var intersectPoint = x.VerticalLine.LineIntersection(x.Line);
-                if (this.Between(intersectPoint, x.Line))
+                var intersectPoint = candidate.VerticalLine.LineIntersection(candidate.Line);
+                if (this.Between(intersectPoint, candidate.Line))
                 {
-                    return new LineSegmentPoint(x.EnvelopPoint, intersectPoint.Value);
+                    return new LineSegmentPoint(candidate.EnvelopPoint, intersectPoint.Value);
                 }
             }
 

@@ -157,9 +157,9 @@ namespace Teldalia.TrafficLane.Checker.Detection
             var sourceImage = request.MatchedImage;
             // Gamma correction runs only when a road gamma is supplied; otherwise a copy of the
             // matched image is used.
-            using (var grayImage = request.TemplateRoadGamma != null ? gammaCorrectionManager.Run(gammaCorrectionRequest).CorrectedImage.Source : sourceImage.Clone())
+            using (var colorImage = request.TemplateRoadGamma != null ? gammaCorrectionManager.Run(gammaCorrectionRequest).CorrectedImage.Source : sourceImage.Clone())
             {
-                using (var maskImage = GetMaskImage(grayImage, parameter.HueLower, parameter.HueUpper, parameter.SaturationLower, parameter.SaturationUpper, parameter.ValueLower, parameter.ValueUpper))
+                using (var maskImage = GetMaskImage(colorImage, parameter.HueLower, parameter.HueUpper, parameter.SaturationLower, parameter.SaturationUpper, parameter.ValueLower, parameter.ValueUpper))
                 {
                     // Sized to the matched rectangle, so the contour points are taken to be in
                     // matched-rectangle coordinates.
