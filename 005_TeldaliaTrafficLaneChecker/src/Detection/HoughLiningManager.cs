@@ -132,7 +132,7 @@ namespace Teldalia.TrafficLane.Checker.Detection
                     // 長い順にソート
                     var houghLines = contourDrawnImage.HoughLinesP(
                         1,
-                        Math.PI / 180,
+                        Math.PI / SemicircleAngle,
                         60,
                         request.MatchedRectangle.Height * Math.Sqrt(2) / 2,
                         threshold).OrderByDescending(x => x.Length());
